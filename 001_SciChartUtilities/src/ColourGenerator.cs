@@ -117,6 +117,20 @@ namespace SciChartUtilities
             return Interpolate(System.Windows.Media.Colors.Blue, System.Windows.Media.Colors.Green, (percentage - 50) / 50.0);
         }
 
+        public Color GetBlendedColor(float percentage)
+        {
+            return GetBlendedColor((int)System.Math.Round(percentage));
+        }
+
+        /// <summary>
+        /// Grey level from hi at 0 percent down to lo at 100 percent.
+        /// </summary>
+        public Color GetGrayScale(int hi, int lo, float percentage)
+        {
+            byte level = (byte)System.Math.Round(hi - (hi - lo) * percentage / 100f);
+            return Color.FromRgb(level, level, level);
+        }
+
 
         private Color Interpolate(Color color1, Color color2, double fraction)
         {
@@ -130,7 +144,7 @@ namespace SciChartUtilities
 
         private double Interpolate(double d1, double d2, double fraction)
         {
-            return d1 + (d1 - d2) * fraction;
+            return d1 + (d2 - d1) * fraction;
         }
 
         #endregion

@@ -6,12 +6,10 @@ using System.IO;
 using System.Windows.Input;
 using System.Collections.ObjectModel;
 
-using ermRangingPerformanceModel;
 
 
 namespace API
 {
-    using ResultsData = VL53L1_SERIAL_COMMS_DLL.VL53L1_RangeData_t;
     using VL53L1_SingleRoiOffsetCalData = VL53L1_SERIAL_COMMS_DLL.VL53L1_SingleRoiOffsetCalData;
 
     public class CalibrationData
@@ -523,7 +521,7 @@ namespace API
             m_refSpadsCalStatus = calStatus;
             // A section counts as calibrated only when its status equals Okay; any other status,
             // including -1, leaves it uncalibrated.
-            m_refSpadsCalibrated = (calStatus == (int)ErrorV53L1.Okay);
+            m_refSpadsCalibrated = (calStatus == (int)VL53L1_SERIAL_COMMS_DLL.VL53L1_Error.NONE);
         }
         //*************************************
         public void  setXTalkData(VL53L1_SERIAL_COMMS_DLL.VL53L1_CalibrationData calData,
@@ -550,7 +548,7 @@ namespace API
             }
 
             m_xtalkCalStatus = calStatus;
-            m_xtalkCalibrated = (calStatus == (int)ErrorV53L1.Okay);
+            m_xtalkCalibrated = (calStatus == (int)VL53L1_SERIAL_COMMS_DLL.VL53L1_Error.NONE);
         }
         //*************************************
         public void setOffsetData(VL53L1_SERIAL_COMMS_DLL.VL53L1_CalibrationData calData,
@@ -567,7 +565,7 @@ namespace API
             m_stdRangingGainFactor = calData.stdRangingGainFactor;
             
             m_offsetCalStatus = calStatus;
-            m_offsetCalibrated = (calStatus == (int)ErrorV53L1.Okay);
+            m_offsetCalibrated = (calStatus == (int)VL53L1_SERIAL_COMMS_DLL.VL53L1_Error.NONE);
         }
         //*************************************
         private void setData(VL53L1_SERIAL_COMMS_DLL.VL53L1_CalibrationData calData,
@@ -671,7 +669,7 @@ namespace API
                  select data.rangeOffset).ToArray<float>();
 
             m_mzOffsetCalStatus = calStatus;
-            m_mzOffsetCalibrated = (calStatus == (int)ErrorV53L1.Okay);
+            m_mzOffsetCalibrated = (calStatus == (int)VL53L1_SERIAL_COMMS_DLL.VL53L1_Error.NONE);
 
             m_roiCount = roiCount;
         }

@@ -3,7 +3,7 @@ using System.Windows.Threading;
 using System.IO;
 using System.IO.Ports;
 using System.Windows;
-using VL53L1_SERIAL_COMMS_DLL;
+using static API.VL53L1_SERIAL_COMMS_DLL;
 using Utilities;
 
 namespace API

@@ -1,6 +1,6 @@
 using System;
 using Utilities;
-using VL53L1_SERIAL_COMMS_DLL;
+using static API.VL53L1_SERIAL_COMMS_DLL;
 using SensorModel;
 using System.Collections.Generic;
 

@@ -1,5 +1,5 @@
 using Utilities;
-using VL53L1_SERIAL_COMMS_DLL;
+using static API.VL53L1_SERIAL_COMMS_DLL;
 using SensorModel;
 
 namespace API

@@ -1,4 +1,4 @@
-using VL53L1_SERIAL_COMMS_DLL;
+using static API.VL53L1_SERIAL_COMMS_DLL;
 namespace API
 {
     /// <summary>

@@ -251,7 +251,7 @@ namespace API
             m_thresholdParams.thresholdRateLowInMcps = Utility.encodeFixPoint16_16(cThresholdRateLowMcpsDfltVal);
             m_thresholdParams.thresholdRateHighInMcps = Utility.encodeFixPoint16_16(cThresholdRateHighMcpsDfltVal);
             // Proximity threshold params
-            m_proxyThresholdParams.thresholdDetectionMode = (byte)ThresholdDetectionMode.DistanceThreshold;
+            m_proxyThresholdParams.thresholdDetectionMode = (byte)ThresholdDetectionMode.DistanceOnly;
             m_proxyThresholdParams.thresholdDistanceMode = (byte)ThresholdMode.CrossedLow;
             m_proxyThresholdParams.thresholdRateMode = (byte)ThresholdMode.CrossedLowHigh;
             m_proxyThresholdParams.thresholdIntrNoTarget = (byte)Utility.bool2Int(false);;
@@ -1506,7 +1506,7 @@ namespace API
         {
             get 
             {
-                m_proxyThresholdParams.thresholdDetectionMode = (byte)ThresholdDetectionMode.DistanceThreshold;
+                m_proxyThresholdParams.thresholdDetectionMode = (byte)ThresholdDetectionMode.DistanceOnly;
                 m_proxyThresholdParams.thresholdDistanceMode = (byte)ThresholdMode.CrossedLow;
                 m_proxyThresholdParams.thresholdRateMode = (byte)ThresholdMode.CrossedLowHigh;
                 m_proxyThresholdParams.thresholdIntrNoTarget = (byte)Utility.bool2Int(false);;

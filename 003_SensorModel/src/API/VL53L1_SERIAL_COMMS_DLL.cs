@@ -522,15 +522,20 @@ namespace API
             NoFilter = 0,
             DistanceOnly = 1,
             SignalOnly = 2,
-            Both = 3,
-            Either = 4
+            DistAndRate = 3,
+            DistThenRate = 4
         }
         public enum ThresholdMode : int
         {
-            Below = 0,
-            Above = 1,
-            Outside = 2,
+            CrossedLow = 0,
+            CrossedHigh = 1,
+            CrossedLowHigh = 2,
             Inside = 3
+        }
+
+        public enum VL53L1_Error : int
+        {
+            NONE = 0
         }
 
    
@@ -1151,7 +1156,7 @@ namespace API
 
         /// This function sets an ROI configuration.
         ///   Index starts at 0.
-        public int setRoi(VL53L1_ROI roi, uint id)
+        public int setRoi(VL53L1_ROI roi, uint id = 0)
         {
             int status = 0;
 

@@ -7,7 +7,7 @@ using System.Windows;
 using System.Windows.Threading;
 
 using API;
-using API.VL53L1_SERIAL_COMMS_DLL;
+using static API.VL53L1_SERIAL_COMMS_DLL;
 using Utilities;
 
 

@@ -3,7 +3,7 @@ using System.Linq;
 using System.Threading;
 using System.Windows.Threading;
 using API;
-using API.VL53L1_SERIAL_COMMS_DLL;
+using static API.VL53L1_SERIAL_COMMS_DLL;
 using Utilities;
 using SensorModel;
 

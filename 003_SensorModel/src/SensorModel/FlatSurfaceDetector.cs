@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Utilities;
 using API;
-using API.VL53L1_SERIAL_COMMS_DLL;
+using static API.VL53L1_SERIAL_COMMS_DLL;
 using Point = Utilities.Utility.Point;
 using Point3 = Utilities.Utility.Point3;
 using Vector = Utilities.Utility.Vector;

@@ -100,7 +100,7 @@ namespace SensorModel
         private bool m_softSurfaceDetectOn = false;
         private bool m_flatSurfaceDetectOn = false;
         private bool m_showSoftSurfaceGraph = false;
-        private FlatSurfaceDetector.Mode m_flatSurfaceDetectMode = Mode.Off;
+        private FlatSurfaceDetector.Mode m_flatSurfaceDetectMode = FlatSurfaceDetector.Mode.Off;
 
         private bool m_ewokBarShowAll = false;
 

@@ -4,6 +4,7 @@ using Utilities;
 using API;
 using System.Collections.Generic;
 using System.Linq;
+using SciChartUtilities;
 
 namespace SensorModel
 {

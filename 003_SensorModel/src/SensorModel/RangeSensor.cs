@@ -112,7 +112,7 @@ namespace SensorModel {
                 m_api.stopRanging();
                 m_stopWatch.Stop();
                 closeDataLog();
-            } catch (CommsError ex) {
+            } catch (Comms.CommsError ex) {
                 throw (new SensorError(ErrorCode.InitFail, "RangeSensor::stop failed\n" + ex.msg()));
             } catch (SensorError ex) {
                 throw new SensorError(ErrorCode.InitFail, "RangeSensor::stop failed\n" + ex.msg());

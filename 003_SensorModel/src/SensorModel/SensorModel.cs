@@ -45,6 +45,11 @@ namespace   SensorModel
     public enum Mode {Ranging, Histogram}
 
     /// <summary>
+    /// System data held by the range settings; nothing is stored in it yet.
+    /// </summary>
+    public class SystemData { }
+
+    /// <summary>
     /// Returning true keeps the existing calibration data for the given file load.
     /// </summary>
     public delegate bool KeepCalDataUserPromptDel(API.FileLoadInfo fileLoadInfo);

@@ -8,6 +8,7 @@ using System.Text;
 using System.Reflection;
 using System.ComponentModel;
 using System.Globalization;
+using System.Linq;
 
 namespace Utilities
 {
@@ -454,6 +455,25 @@ namespace Utilities
             } // catch
 
             return result;
+        }
+
+        //------------------------------------------------------------------------------------------------
+        // Method - WriteDataArrayHex
+        //
+        // Write an array of data items as hex, read back by ReadDataArrayHex
+        //------------------------------------------------------------------------------------------------
+        public bool WriteDataArrayHex<TDataType>( string sectionStr, string itemStr, TDataType[] data ) where TDataType : IConvertible
+        {
+            try
+            {
+                IniWriteValue( sectionStr, itemStr, string.Join( " ", data.Select( item => Convert.ToInt32( item ).ToString( "X2" ) ) ) );
+            }
+            catch( Exception ex )
+            {
+                throw new Exception( Utility.methodName() + " : " + ex.Message );
+            } // catch
+
+            return true;
         }
     }
 }

@@ -107,7 +107,7 @@ namespace Utilities
         /// Common errror handling
         /// </summary>
         /// <param name="errMsg"></param>
-        public static void commonErrorMsgBox(string errMsg, string title)
+        public static void commonErrorMsgBox(string title, string errMsg)
         {
             try
             {
