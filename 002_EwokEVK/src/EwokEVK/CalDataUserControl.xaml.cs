@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using System.ComponentModel;
 using GuiUtilities;
 using System.Linq;
-using SensorResultsLib;
 
 namespace EwokEVK
 {
@@ -492,7 +491,7 @@ namespace EwokEVK
         {
             get
             {
-                return (m_rangeSettings.RangingMode.getVal() == API.VL53L1_SERIAL_COMMS_DLL.RangingMode.CAL_RANGING_MULTIZONE);
+                return (m_rangeSettings.RangingMode.getVal() == API.VL53L1_SERIAL_COMMS_DLL.RangingMode.MultiZone);
             }
         }
 
@@ -500,7 +499,7 @@ namespace EwokEVK
         {
             get
             {
-                return (m_rangeSettings.RangingMode.getVal() == API.VL53L1_SERIAL_COMMS_DLL.RangingMode.CAL_CALIBRATION_SIGMADELTA);
+                return (m_rangeSettings.RangingMode.getVal() == API.VL53L1_SERIAL_COMMS_DLL.RangingMode.LowPowerAutonomous);
             }
         }
 
@@ -553,7 +552,7 @@ namespace EwokEVK
         {
             get
             {
-                bool ret = ((m_sensorSystem.AutoCal.SystemCalState == SensorModel.AutoCalibration.OverallCalState.OVERALL_CAL_DATA_INCOMPLETE) || (m_sensorSystem.AutoCal.SystemCalState == SensorModel.AutoCalibration.OverallCalState.OVERALL_CAL_REF_SPAD_COMPLETE) || (m_sensorSystem.AutoCal.SystemCalState == SensorModel.AutoCalibration.OverallCalState.OVERALL_CAL_XTALK_COMPLETE));
+                bool ret = ((m_sensorSystem.AutoCal.SystemCalState == SensorModel.AutoCalibration.OverallCalState.NoCalibration) || (m_sensorSystem.AutoCal.SystemCalState == SensorModel.AutoCalibration.OverallCalState.RefSpadCalibrated) || (m_sensorSystem.AutoCal.SystemCalState == SensorModel.AutoCalibration.OverallCalState.XTalkCalibrated));
                 return ret;
             }
             set

@@ -1,4 +1,4 @@
-using API.VL53L1_SERIAL_COMMS_DLL;
+using static API.VL53L1_SERIAL_COMMS_DLL;
 using GuiUtilities;
 using SensorModel;
 using System;
@@ -33,69 +33,69 @@ namespace EwokEVK
             InitializeComponent();
 
             // Initialise Cal Ref SPAD Button
-            m_userInfoRefSpadMsgs[AutoCalibration.CalState.UNCALIBRATED] = "Ref SPAD Calibration Required.";
-            m_userInfoRefSpadMsgs[AutoCalibration.CalState.FAILED] = "Ref SPAD Calibration Required.";
-            m_userInfoRefSpadMsgs[AutoCalibration.CalState.BUSY] = "Calibrating Ref SPADS!";
-            m_userInfoRefSpadMsgs[AutoCalibration.CalState.LOADED] = "Calibration Data Loaded From File!";
-            m_userInfoRefSpadMsgs[AutoCalibration.CalState.CALIBRATED] = "Ref SPAD Calibration Complete!";
-            m_userInfoRefSpadMsgs[AutoCalibration.CalState.COMPLETE] = "Ref SPAD Calibration Complete!";
+            m_userInfoRefSpadMsgs[AutoCalibration.CalState.NotCalibrated] = "Ref SPAD Calibration Required.";
+            m_userInfoRefSpadMsgs[AutoCalibration.CalState.Failed] = "Ref SPAD Calibration Required.";
+            m_userInfoRefSpadMsgs[AutoCalibration.CalState.Calibrating] = "Calibrating Ref SPADS!";
+            m_userInfoRefSpadMsgs[AutoCalibration.CalState.LoadFromFile] = "Calibration Data Loaded From File!";
+            m_userInfoRefSpadMsgs[AutoCalibration.CalState.AutoCal] = "Ref SPAD Calibration Complete!";
+            m_userInfoRefSpadMsgs[AutoCalibration.CalState.ManualCal] = "Ref SPAD Calibration Complete!";
 
             // Initialise Cal Offset Button
-            m_userInfoOffsetMsgs[AutoCalibration.CalState.UNCALIBRATED] = "Offset Calibration Required.";
-            m_userInfoOffsetMsgs[AutoCalibration.CalState.FAILED] = "Offset Calibration Required.";
-            m_userInfoOffsetMsgs[AutoCalibration.CalState.BUSY] = "Calibrating Offset!";
-            m_userInfoOffsetMsgs[AutoCalibration.CalState.LOADED] = "Calibration Data Loaded From File!";
-            m_userInfoOffsetMsgs[AutoCalibration.CalState.CALIBRATED] = "Offset Calibration Complete!";
-            m_userInfoOffsetMsgs[AutoCalibration.CalState.COMPLETE] = "Offset Calibration Complete!";
+            m_userInfoOffsetMsgs[AutoCalibration.CalState.NotCalibrated] = "Offset Calibration Required.";
+            m_userInfoOffsetMsgs[AutoCalibration.CalState.Failed] = "Offset Calibration Required.";
+            m_userInfoOffsetMsgs[AutoCalibration.CalState.Calibrating] = "Calibrating Offset!";
+            m_userInfoOffsetMsgs[AutoCalibration.CalState.LoadFromFile] = "Calibration Data Loaded From File!";
+            m_userInfoOffsetMsgs[AutoCalibration.CalState.AutoCal] = "Offset Calibration Complete!";
+            m_userInfoOffsetMsgs[AutoCalibration.CalState.ManualCal] = "Offset Calibration Complete!";
 
             // Initialise Cal X-Talk Button
-            m_userInfoXTalkMsgs[AutoCalibration.CalState.UNCALIBRATED] = "X-Talk Calibration required before Offset Calibration.";
-            m_userInfoXTalkMsgs[AutoCalibration.CalState.FAILED] = "X-Talk Calibration required before Offset Calibration.";
-            m_userInfoXTalkMsgs[AutoCalibration.CalState.BUSY] = "Calibrating X-Talk!";
-            m_userInfoXTalkMsgs[AutoCalibration.CalState.LOADED] = "Calibration Data Loaded From File!";
-            m_userInfoXTalkMsgs[AutoCalibration.CalState.CALIBRATED] = "X-Talk Calibration and Offset Complete!";
-            m_userInfoXTalkMsgs[AutoCalibration.CalState.COMPLETE] = "X-Talk Calibration and Offset Complete!"; 
+            m_userInfoXTalkMsgs[AutoCalibration.CalState.NotCalibrated] = "X-Talk Calibration required before Offset Calibration.";
+            m_userInfoXTalkMsgs[AutoCalibration.CalState.Failed] = "X-Talk Calibration required before Offset Calibration.";
+            m_userInfoXTalkMsgs[AutoCalibration.CalState.Calibrating] = "Calibrating X-Talk!";
+            m_userInfoXTalkMsgs[AutoCalibration.CalState.LoadFromFile] = "Calibration Data Loaded From File!";
+            m_userInfoXTalkMsgs[AutoCalibration.CalState.AutoCal] = "X-Talk Calibration and Offset Complete!";
+            m_userInfoXTalkMsgs[AutoCalibration.CalState.ManualCal] = "X-Talk Calibration and Offset Complete!"; 
             
             // Initialise State Colours
-            m_calStateColours[AutoCalibration.CalState.UNCALIBRATED] = GuiUtility.stSoftRedBrush();
-            m_calStateColours[AutoCalibration.CalState.FAILED] = GuiUtility.stSoftRedBrush();
-            m_calStateColours[AutoCalibration.CalState.BUSY] = GuiUtility.stYellowBrush();
-            m_calStateColours[AutoCalibration.CalState.LOADED] = GuiUtility.stYellowBrush();
-            m_calStateColours[AutoCalibration.CalState.CALIBRATED] = GuiUtility.stGreenBrush();
-            m_calStateColours[AutoCalibration.CalState.COMPLETE] = GuiUtility.stGreenBrush();
+            m_calStateColours[AutoCalibration.CalState.NotCalibrated] = GuiUtility.stSoftRedBrush();
+            m_calStateColours[AutoCalibration.CalState.Failed] = GuiUtility.stSoftRedBrush();
+            m_calStateColours[AutoCalibration.CalState.Calibrating] = GuiUtility.stYellowBrush();
+            m_calStateColours[AutoCalibration.CalState.LoadFromFile] = GuiUtility.stYellowBrush();
+            m_calStateColours[AutoCalibration.CalState.AutoCal] = GuiUtility.stGreenBrush();
+            m_calStateColours[AutoCalibration.CalState.ManualCal] = GuiUtility.stGreenBrush();
 
             // Initialise State Msgs
-            m_calStateMsg[AutoCalibration.CalState.UNCALIBRATED] = "Uncalibrated";
-            m_calStateMsg[AutoCalibration.CalState.FAILED] = "Failed";
-            m_calStateMsg[AutoCalibration.CalState.BUSY] = "Calibrating";
-            m_calStateMsg[AutoCalibration.CalState.LOADED] = "Load From File";
-            m_calStateMsg[AutoCalibration.CalState.CALIBRATED] = "Calibrated";
-            m_calStateMsg[AutoCalibration.CalState.COMPLETE] = "Calibrated";
+            m_calStateMsg[AutoCalibration.CalState.NotCalibrated] = "Uncalibrated";
+            m_calStateMsg[AutoCalibration.CalState.Failed] = "Failed";
+            m_calStateMsg[AutoCalibration.CalState.Calibrating] = "Calibrating";
+            m_calStateMsg[AutoCalibration.CalState.LoadFromFile] = "Load From File";
+            m_calStateMsg[AutoCalibration.CalState.AutoCal] = "Calibrated";
+            m_calStateMsg[AutoCalibration.CalState.ManualCal] = "Calibrated";
 
             // Initialise State Info Msgs
-            m_calStatusInfoMsg[AutoCalibration.CalState.UNCALIBRATED] = "Calibration Required";
-            m_calStatusInfoMsg[AutoCalibration.CalState.FAILED] = "Calibration Required";
-            m_calStatusInfoMsg[AutoCalibration.CalState.BUSY] = "Please Wait!";
-            m_calStatusInfoMsg[AutoCalibration.CalState.LOADED] = "Click Write To Proceed";
-            m_calStatusInfoMsg[AutoCalibration.CalState.CALIBRATED] = "Calibrated";
-            m_calStatusInfoMsg[AutoCalibration.CalState.COMPLETE] = "Calibrated";
+            m_calStatusInfoMsg[AutoCalibration.CalState.NotCalibrated] = "Calibration Required";
+            m_calStatusInfoMsg[AutoCalibration.CalState.Failed] = "Calibration Required";
+            m_calStatusInfoMsg[AutoCalibration.CalState.Calibrating] = "Please Wait!";
+            m_calStatusInfoMsg[AutoCalibration.CalState.LoadFromFile] = "Click Write To Proceed";
+            m_calStatusInfoMsg[AutoCalibration.CalState.AutoCal] = "Calibrated";
+            m_calStatusInfoMsg[AutoCalibration.CalState.ManualCal] = "Calibrated";
 
             // Initialise Next Action Msgs
             if (VL53L1X)
             {
-                m_nextActionMsg[AutoCalibration.OverallCalState.OFFLINE] = "Offline";
-                m_nextActionMsg[AutoCalibration.OverallCalState.REFSPAD] = "Perform Ref Spad Calibration, or else load previously saved calibration data from file.";
-                m_nextActionMsg[AutoCalibration.OverallCalState.COMPLETED] = "Perform Cross Talk Calibration, or else load previously saved calibration data from file.";
-                m_nextActionMsg[AutoCalibration.OverallCalState.XTALK] = "Perform Offset Calibration, or else load previously saved calibration data from file.";
-                m_nextActionMsg[AutoCalibration.OverallCalState.OFFSET] = "None Required";
+                m_nextActionMsg[AutoCalibration.OverallCalState.Disconnected] = "Offline";
+                m_nextActionMsg[AutoCalibration.OverallCalState.NoCalibration] = "Perform Ref Spad Calibration, or else load previously saved calibration data from file.";
+                m_nextActionMsg[AutoCalibration.OverallCalState.OffsetCalibrated] = "Perform Cross Talk Calibration, or else load previously saved calibration data from file.";
+                m_nextActionMsg[AutoCalibration.OverallCalState.RefSpadCalibrated] = "Perform Offset Calibration, or else load previously saved calibration data from file.";
+                m_nextActionMsg[AutoCalibration.OverallCalState.XTalkCalibrated] = "None Required";
             }
             else
             {
-                m_nextActionMsg[AutoCalibration.OverallCalState.OFFLINE] = "Offline";
-                m_nextActionMsg[AutoCalibration.OverallCalState.REFSPAD] = "Perform Ref Spad Calibration, or else load previously saved calibration data from file.";
-                m_nextActionMsg[AutoCalibration.OverallCalState.OFFSET] = "Perform Offset Calibration, or else load previously saved calibration data from file.";
-                m_nextActionMsg[AutoCalibration.OverallCalState.XTALK] = "Perform Cross Talk Calibration, or else load previously saved calibration data from file.";
-                m_nextActionMsg[AutoCalibration.OverallCalState.COMPLETED] = "None Required";
+                m_nextActionMsg[AutoCalibration.OverallCalState.Disconnected] = "Offline";
+                m_nextActionMsg[AutoCalibration.OverallCalState.NoCalibration] = "Perform Ref Spad Calibration, or else load previously saved calibration data from file.";
+                m_nextActionMsg[AutoCalibration.OverallCalState.XTalkCalibrated] = "Perform Offset Calibration, or else load previously saved calibration data from file.";
+                m_nextActionMsg[AutoCalibration.OverallCalState.RefSpadCalibrated] = "Perform Cross Talk Calibration, or else load previously saved calibration data from file.";
+                m_nextActionMsg[AutoCalibration.OverallCalState.OffsetCalibrated] = "None Required";
             }
             // Wires the child cal-data controls and the Run handler; setOnline calls this again,
             // so handlers are added a second time each time the device comes online.
@@ -121,7 +121,7 @@ namespace EwokEVK
                         refreshCalDisplay();
                         // Bubbles a CALIBRATE mode change so the hosting window can switch the
                         // device into calibration mode when this tab loads.
-                        ModeEventArgs args = new ModeEventArgs(ModeEvent, Mode.CALIBRATE);
+                        ModeEventArgs args = new ModeEventArgs(ModeEvent, Mode.Calibrate);
                         RaiseEvent(args);
                     }
                 }
@@ -350,7 +350,7 @@ namespace EwokEVK
         /// </summary>
         public bool NotCalibrating
         {
-            get { return (getOffsetCalState() != AutoCalibration.CalState.BUSY) && (m_sensorSystem.AutoCal.XTalkCalState != AutoCalibration.CalState.BUSY); }
+            get { return (getOffsetCalState() != AutoCalibration.CalState.Calibrating) && (m_sensorSystem.AutoCal.XTalkCalState != AutoCalibration.CalState.Calibrating); }
             set { }
         }
 
@@ -371,14 +371,14 @@ namespace EwokEVK
             // from the XTALK overall state onward; otherwise offset needs cross-talk done first.
             if (SigmaDeltaCal)
             {
-                e.CanExecute = ((m_sensorSystem.AutoCal.SystemCalState == AutoCalibration.OverallCalState.XTALK) ||
-                                (m_sensorSystem.AutoCal.SystemCalState == AutoCalibration.OverallCalState.OFFSET) ||
-                                (m_sensorSystem.AutoCal.SystemCalState == AutoCalibration.OverallCalState.COMPLETED));
+                e.CanExecute = ((m_sensorSystem.AutoCal.SystemCalState == AutoCalibration.OverallCalState.RefSpadCalibrated) ||
+                                (m_sensorSystem.AutoCal.SystemCalState == AutoCalibration.OverallCalState.XTalkCalibrated) ||
+                                (m_sensorSystem.AutoCal.SystemCalState == AutoCalibration.OverallCalState.OffsetCalibrated));
             }
             else
             {
-                e.CanExecute = ((m_sensorSystem.AutoCal.SystemCalState == AutoCalibration.OverallCalState.OFFSET) || 
-                            (m_sensorSystem.AutoCal.SystemCalState == AutoCalibration.OverallCalState.COMPLETED));
+                e.CanExecute = ((m_sensorSystem.AutoCal.SystemCalState == AutoCalibration.OverallCalState.XTalkCalibrated) || 
+                            (m_sensorSystem.AutoCal.SystemCalState == AutoCalibration.OverallCalState.OffsetCalibrated));
             }
         }
 
@@ -390,7 +390,7 @@ namespace EwokEVK
         private void calRefSpadButton_CanExecute(object sender, System.Windows.Input.CanExecuteRoutedEventArgs e)
         {
             // Ref SPAD calibration can be repeated at any time the device is online.
-            e.CanExecute = !(m_sensorSystem.AutoCal.SystemCalState == AutoCalibration.OverallCalState.OFFLINE);
+            e.CanExecute = !(m_sensorSystem.AutoCal.SystemCalState == AutoCalibration.OverallCalState.Disconnected);
         }
 
         /// <summary>
@@ -400,7 +400,7 @@ namespace EwokEVK
         /// <param name="e"></param>
         private void calRefSpadsXTalkButton_CanExecute(object sender, System.Windows.Input.CanExecuteRoutedEventArgs e)
         {
-            e.CanExecute = !(m_sensorSystem.AutoCal.SystemCalState == AutoCalibration.OverallCalState.OFFLINE);
+            e.CanExecute = !(m_sensorSystem.AutoCal.SystemCalState == AutoCalibration.OverallCalState.Disconnected);
         }
 
         /// <summary>
@@ -414,14 +414,14 @@ namespace EwokEVK
             // offset is available.
             if (SigmaDeltaCal)
             {
-                e.CanExecute = ((m_sensorSystem.AutoCal.SystemCalState == AutoCalibration.OverallCalState.OFFSET) ||
-                               (m_sensorSystem.AutoCal.SystemCalState == AutoCalibration.OverallCalState.COMPLETED));
+                e.CanExecute = ((m_sensorSystem.AutoCal.SystemCalState == AutoCalibration.OverallCalState.XTalkCalibrated) ||
+                               (m_sensorSystem.AutoCal.SystemCalState == AutoCalibration.OverallCalState.OffsetCalibrated));
             }
             else
             {
-                e.CanExecute = (m_sensorSystem.AutoCal.SystemCalState == AutoCalibration.OverallCalState.XTALK) || 
-                                (m_sensorSystem.AutoCal.SystemCalState == AutoCalibration.OverallCalState.OFFSET) ||
-                                (m_sensorSystem.AutoCal.SystemCalState == AutoCalibration.OverallCalState.COMPLETED);
+                e.CanExecute = (m_sensorSystem.AutoCal.SystemCalState == AutoCalibration.OverallCalState.RefSpadCalibrated) || 
+                                (m_sensorSystem.AutoCal.SystemCalState == AutoCalibration.OverallCalState.XTalkCalibrated) ||
+                                (m_sensorSystem.AutoCal.SystemCalState == AutoCalibration.OverallCalState.OffsetCalibrated);
             }
         }
 
@@ -618,16 +618,16 @@ namespace EwokEVK
                             if (m_sensorSystem.AutoCal.Data.RoiCount == m_rangeSettings.roisPerMode(roiMode))
                             {
                                 preVL53l7OffsetCal = true;
-                                // 16x4 is picked only when no other listed mode has the same zone
-                                // count, so a count shared with another mode resolves to that
-                                // other mode.
-                                if (roiMode == RoiMode._16x4)
+                                // The custom ROI list is picked only when no preset mode has the
+                                // same zone count, so a count shared with a preset resolves to
+                                // that preset.
+                                if (roiMode == RoiMode.RoiCustom)
                                 {
                                     if ((roiMode != currentRoiMode) &&
-                                    (m_sensorSystem.AutoCal.Data.RoiCount != m_rangeSettings.roisPerMode(RoiMode._4x4)) &&
-                                    (m_sensorSystem.AutoCal.Data.RoiCount != m_rangeSettings.roisPerMode(RoiMode._8x2)) &&
-                                    (m_sensorSystem.AutoCal.Data.RoiCount != m_rangeSettings.roisPerMode(RoiMode._8x8)) &&
-                                    (m_sensorSystem.AutoCal.Data.RoiCount != m_rangeSettings.roisPerMode(RoiMode._16x16)))
+                                    (m_sensorSystem.AutoCal.Data.RoiCount != m_rangeSettings.roisPerMode(RoiMode.Roi2x2)) &&
+                                    (m_sensorSystem.AutoCal.Data.RoiCount != m_rangeSettings.roisPerMode(RoiMode.Roi3x3)) &&
+                                    (m_sensorSystem.AutoCal.Data.RoiCount != m_rangeSettings.roisPerMode(RoiMode.Roi4x4)) &&
+                                    (m_sensorSystem.AutoCal.Data.RoiCount != m_rangeSettings.roisPerMode(RoiMode.Roi10x10)))
                                     {
                                         m_rangeSettings.RoiMode.setVal(roiMode);
                                     }
@@ -890,12 +890,12 @@ namespace EwokEVK
         {
             if (calibrating)
             {
-                m_sensorSystem.AutoCal.XTalkCalState = AutoCalibration.CalState.BUSY;
+                m_sensorSystem.AutoCal.XTalkCalState = AutoCalibration.CalState.Calibrating;
                 // Outside sigma-delta mode offset depends on cross-talk, so a new cross-talk run
                 // marks offset uncalibrated to force it to be redone.
                 if (!SigmaDeltaCal)
                 {
-                    setOffsetCalState(AutoCalibration.CalState.UNCALIBRATED);   // Force complete recalibration
+                    setOffsetCalState(AutoCalibration.CalState.NotCalibrated);   // Force complete recalibration
                 }
                 System.Threading.Thread.Sleep(cShortWaitPeriod_ms);
                 refreshCalDisplay();
@@ -911,7 +911,7 @@ namespace EwokEVK
         {
             
             m_calXTalkRequested = false;
-            if (m_sensorSystem.AutoCal.XTalkCalState == AutoCalibration.CalState.CALIBRATED)
+            if (m_sensorSystem.AutoCal.XTalkCalState == AutoCalibration.CalState.AutoCal)
             {
                 m_rangeSettings.XTalkCalibrated.setVal(complete);
                 // Asks WPF to re-evaluate CanExecute now, so the Cal Offset button enables without
@@ -955,12 +955,12 @@ namespace EwokEVK
         {
             if (calibrating)
             {
-                m_sensorSystem.AutoCal.OffsetCalState = AutoCalibration.CalState.BUSY;
+                m_sensorSystem.AutoCal.OffsetCalState = AutoCalibration.CalState.Calibrating;
                 // In sigma-delta mode cross-talk is measured after offset, so a new offset run
                 // marks cross-talk uncalibrated.
                 if (SigmaDeltaCal)
                 {
-                    m_sensorSystem.AutoCal.XTalkCalState = AutoCalibration.CalState.UNCALIBRATED;   // Force complete recalibration
+                    m_sensorSystem.AutoCal.XTalkCalState = AutoCalibration.CalState.NotCalibrated;   // Force complete recalibration
                 }
                 System.Threading.Thread.Sleep(cShortWaitPeriod_ms);
                 refreshCalDisplay();
@@ -1015,7 +1015,7 @@ namespace EwokEVK
         {
             if (calibrating)
             {
-                m_sensorSystem.AutoCal.RefSpadCalState = AutoCalibration.CalState.BUSY;
+                m_sensorSystem.AutoCal.RefSpadCalState = AutoCalibration.CalState.Calibrating;
                 System.Threading.Thread.Sleep(cShortWaitPeriod_ms);
                 refreshCalDisplay();
                 refreshCalData();
@@ -1043,7 +1043,7 @@ namespace EwokEVK
             refreshCalDisplay();
             // One-click chaining continues only if the overall state moved to XTALK, so a failed
             // Ref SPAD run stops the sequence.
-            if (m_calRefSpadXTalkRequested && (m_sensorSystem.AutoCal.SystemCalState == AutoCalibration.OverallCalState.XTALK))
+            if (m_calRefSpadXTalkRequested && (m_sensorSystem.AutoCal.SystemCalState == AutoCalibration.OverallCalState.RefSpadCalibrated))
             {
                 getXTalkAutoCalibrator().run();
                 System.Threading.Thread.Sleep(cShortWaitPeriod_ms);
@@ -1109,13 +1109,13 @@ namespace EwokEVK
                     {
                         switch (m_sensorSystem.AutoCal.SystemCalState)
                         {
-                            case AutoCalibration.OverallCalState.REFSPAD:
+                            case AutoCalibration.OverallCalState.NoCalibration:
                                 str = m_userInfoRefSpadMsgs[m_sensorSystem.AutoCal.RefSpadCalState];
                                 break;
-                            case AutoCalibration.OverallCalState.XTALK:
+                            case AutoCalibration.OverallCalState.RefSpadCalibrated:
                                 str = m_userInfoOffsetMsgs[getOffsetCalState()];
                                 break;
-                            case AutoCalibration.OverallCalState.OFFSET:
+                            case AutoCalibration.OverallCalState.XTalkCalibrated:
                                 str = m_userInfoXTalkMsgs[m_sensorSystem.AutoCal.XTalkCalState];
                                 break;
                         }
@@ -1124,13 +1124,13 @@ namespace EwokEVK
                     {
                         switch (m_sensorSystem.AutoCal.SystemCalState)
                         {
-                            case AutoCalibration.OverallCalState.REFSPAD:
+                            case AutoCalibration.OverallCalState.NoCalibration:
                                 str = m_userInfoRefSpadMsgs[m_sensorSystem.AutoCal.RefSpadCalState];
                                 break;
-                            case AutoCalibration.OverallCalState.XTALK:
+                            case AutoCalibration.OverallCalState.RefSpadCalibrated:
                                 str = m_userInfoXTalkMsgs[m_sensorSystem.AutoCal.XTalkCalState];
                                 break;
-                            case AutoCalibration.OverallCalState.OFFSET:
+                            case AutoCalibration.OverallCalState.XTalkCalibrated:
                                 str = m_userInfoOffsetMsgs[getOffsetCalState()];
                                 break;
                         }
@@ -1154,7 +1154,7 @@ namespace EwokEVK
             {
                 string str = "";
                 m_resultsInfoVisible = false;
-                if (m_sensorSystem.AutoCal.SystemCalState == AutoCalibration.OverallCalState.XTALK)
+                if (m_sensorSystem.AutoCal.SystemCalState == AutoCalibration.OverallCalState.RefSpadCalibrated)
                 {
                     if (m_calRefSpadLatch)
                     {
@@ -1164,7 +1164,7 @@ namespace EwokEVK
                 }
                 // Not an else-if of the first check; the XTALK case is still exclusive because
                 // SystemCalState can hold only one value.
-                if (m_sensorSystem.AutoCal.SystemCalState == AutoCalibration.OverallCalState.OFFSET)
+                if (m_sensorSystem.AutoCal.SystemCalState == AutoCalibration.OverallCalState.XTalkCalibrated)
                 {
                     if (m_calXTalkLatch)
                     {
@@ -1172,7 +1172,7 @@ namespace EwokEVK
                         m_resultsInfoVisible = true;
                     }
                 }
-                else if (m_sensorSystem.AutoCal.SystemCalState == AutoCalibration.OverallCalState.COMPLETED)
+                else if (m_sensorSystem.AutoCal.SystemCalState == AutoCalibration.OverallCalState.OffsetCalibrated)
                 {
                     if (m_calOffsetLatch)
                     {
@@ -1242,7 +1242,7 @@ namespace EwokEVK
                 if(MultiZoneRanging)
                 {
                     str = m_calStateMsg[m_sensorSystem.AutoCal.MzOffsetCalState];
-                    if(m_sensorSystem.AutoCal.MzOffsetCalState == AutoCalibration.CalState.FAILED)
+                    if(m_sensorSystem.AutoCal.MzOffsetCalState == AutoCalibration.CalState.Failed)
                     {
                         str += String.Format("({0})",m_sensorSystem.AutoCal.Data.MzOffsetCalStatus);
                     }
@@ -1250,7 +1250,7 @@ namespace EwokEVK
                 else
                 {
                     str = m_calStateMsg[m_sensorSystem.AutoCal.OffsetCalState];
-                    if(m_sensorSystem.AutoCal.OffsetCalState == AutoCalibration.CalState.FAILED)
+                    if(m_sensorSystem.AutoCal.OffsetCalState == AutoCalibration.CalState.Failed)
                     {
                         str += String.Format("({0})",m_sensorSystem.AutoCal.Data.OffsetCalStatus);
                     }
@@ -1268,7 +1268,7 @@ namespace EwokEVK
             get
             {
                 String str = m_calStateMsg[m_sensorSystem.AutoCal.XTalkCalState];
-                if (m_sensorSystem.AutoCal.XTalkCalState == AutoCalibration.CalState.FAILED)
+                if (m_sensorSystem.AutoCal.XTalkCalState == AutoCalibration.CalState.Failed)
                 {
                     str += String.Format("({0})",m_sensorSystem.AutoCal.Data.XTalkCalStatus);
                 }
@@ -1336,21 +1336,21 @@ namespace EwokEVK
                 // cross-talk is next, XTALK means offset.
                 if (VL53L1X)
                 {
-                    if (m_sensorSystem.AutoCal.SystemCalState == AutoCalibration.OverallCalState.COMPLETED)
+                    if (m_sensorSystem.AutoCal.SystemCalState == AutoCalibration.OverallCalState.OffsetCalibrated)
                     {
                         m_optionsVisible = true;
                         str = cXTalkInstructions;
                     }
-                    else if (m_sensorSystem.AutoCal.SystemCalState == AutoCalibration.OverallCalState.OFFSET)
+                    else if (m_sensorSystem.AutoCal.SystemCalState == AutoCalibration.OverallCalState.XTalkCalibrated)
                     {
                         m_optionsVisible = true;
                     }
-                    else if (m_sensorSystem.AutoCal.SystemCalState == AutoCalibration.OverallCalState.XTALK)
+                    else if (m_sensorSystem.AutoCal.SystemCalState == AutoCalibration.OverallCalState.RefSpadCalibrated)
                     {
                         m_optionsVisible = true;
                         str = cOffsetInstructions;
                     }
-                    else if (m_sensorSystem.AutoCal.SystemCalState == AutoCalibration.OverallCalState.REFSPAD)
+                    else if (m_sensorSystem.AutoCal.SystemCalState == AutoCalibration.OverallCalState.NoCalibration)
                     {
                         str = cRefSpadInstructions;
                         m_optionsVisible = true;
@@ -1358,21 +1358,21 @@ namespace EwokEVK
                 }
                 else
                 {
-                    if (m_sensorSystem.AutoCal.SystemCalState == AutoCalibration.OverallCalState.COMPLETED)
+                    if (m_sensorSystem.AutoCal.SystemCalState == AutoCalibration.OverallCalState.OffsetCalibrated)
                     {
                         m_optionsVisible = true;
                     }
-                    else if (m_sensorSystem.AutoCal.SystemCalState == AutoCalibration.OverallCalState.OFFSET)
+                    else if (m_sensorSystem.AutoCal.SystemCalState == AutoCalibration.OverallCalState.XTalkCalibrated)
                     {
                         m_optionsVisible = true;
                         str = cOffsetInstructions;
                     }
-                    else if (m_sensorSystem.AutoCal.SystemCalState == AutoCalibration.OverallCalState.XTALK)
+                    else if (m_sensorSystem.AutoCal.SystemCalState == AutoCalibration.OverallCalState.RefSpadCalibrated)
                     {
                         m_optionsVisible = true;
                         str = cXTalkInstructions;
                     }
-                    else if (m_sensorSystem.AutoCal.SystemCalState == AutoCalibration.OverallCalState.REFSPAD)
+                    else if (m_sensorSystem.AutoCal.SystemCalState == AutoCalibration.OverallCalState.NoCalibration)
                     {
                         str = cRefSpadInstructions;
                         m_optionsVisible = true;
@@ -1520,7 +1520,7 @@ namespace EwokEVK
         {
             // The mode is read from the setting on each access, so each refresh follows the
             // current ranging mode.
-            get { return (m_rangeSettings.RangingMode.getVal() == RangingMode.SIGMA_DELTA); }
+            get { return (m_rangeSettings.RangingMode.getVal() == RangingMode.LowPowerAutonomous); }
         }
 
         private void setOffsetCalState(AutoCalibration.CalState calState)
@@ -1559,7 +1559,7 @@ namespace EwokEVK
 
         public bool MultiZoneRanging
         {
-            get { return (m_rangeSettings.RangingMode.getVal() == RangingMode.MULTI_ZONE); }
+            get { return (m_rangeSettings.RangingMode.getVal() == RangingMode.MultiZone); }
         }
         #endregion
     }

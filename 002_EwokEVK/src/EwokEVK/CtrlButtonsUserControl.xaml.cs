@@ -8,10 +8,10 @@ namespace EwokEVK
 	using System.ComponentModel;
 	using System.Windows;
 
-	using API.VL53L1_SERIAL_COMMS_DLL;
-	using global::EwokEVK.GuiUtilities;
-	using global::EwokEVK.SensorModel;
-	using global::EwokEVK.Utilities;
+	using static API.VL53L1_SERIAL_COMMS_DLL;
+	using global::GuiUtilities;
+	using global::SensorModel;
+	using global::Utilities;
 
 	public partial class CtrlButtonsUserControl : System.Windows.Controls.UserControl, INotifyPropertyChanged
 	{
@@ -73,7 +73,7 @@ namespace EwokEVK
 					{
 						// The status is set to CONNECT_ATTEMPT before run so bound status text
 						// shows the attempt while it is in progress.
-						m_serialConnector.updateConnectionStatus(AutoConnectState.CONNECT_ATTEMPT);
+						m_serialConnector.updateConnectionStatus(AutoConnectState.AttemptingConnection);
 						m_serialConnector.run(false);
 					}
 					m_firstTime = false;
@@ -492,7 +492,7 @@ namespace EwokEVK
 					m_baudRateChanged = false;
 					OnPropertyChanged("BaudRate");
 				}
-				m_serialConnector.updateConnectionStatus(AutoConnectState.CONNECT_ATTEMPT);
+				m_serialConnector.updateConnectionStatus(AutoConnectState.AttemptingConnection);
 				// run(true) is the user-initiated connect, as opposed to run(false) used for the
 				// automatic attempt on first load.
 				m_serialConnector.run(true);
@@ -533,7 +533,7 @@ namespace EwokEVK
 		/// <summary>
 		/// to calculate whether the reset buttons should be enabled
 		/// </summary>
-		public bool resetEnabled
+		public bool ResetEnabled
 		{
 			get
 			{

@@ -162,7 +162,7 @@ namespace EwokEVK
                 if (!data.IsString)
                 {
                     removeFromPrimaryGraph(data.Title);
-                    addToSecondaryGraph(ref data);
+                    addToSecondaryGraph(data);
                 }
             }
         }
@@ -179,7 +179,7 @@ namespace EwokEVK
                  removeFromSecondaryGraph(m_plot2DataTitle);
                  // First throws if m_plot2DataName is not among the selections, and this method
                  // has no catch.
-                 addToPrimaryGraph(ref data, m_selections.First(item => item.Key.Equals(m_plot2DataName)).Value.Index);
+                 addToPrimaryGraph(data, m_selections.First(item => item.Key.Equals(m_plot2DataName)).Value.Index);
              }
 
        }
@@ -211,14 +211,14 @@ namespace EwokEVK
                             // if dual axis mode, add to secondary graph
                             if (m_dualAxis)
                             {
-                                addToSecondaryGraph(ref data);
+                                addToSecondaryGraph(data);
                                 flag = true;
                             }
                         }
                         // add to primary graph
                         if (!flag)
                         {
-                            addToPrimaryGraph(ref data, index);
+                            addToPrimaryGraph(data, index);
                         }
                         AddSelection(checkBox.Name, data.Title, index);
                     }
@@ -278,7 +278,7 @@ namespace EwokEVK
         }
 
         // addToPrimaryGraph -
-        private void addToPrimaryGraph(ref CsvFile.DataEntry data, int index)
+        private void addToPrimaryGraph(CsvFile.DataEntry data, int index)
         {
             if (!data.IsString)
             {
@@ -313,7 +313,7 @@ namespace EwokEVK
         }
 
         //
-        private void addToSecondaryGraph(ref CsvFile.DataEntry data)
+        private void addToSecondaryGraph(CsvFile.DataEntry data)
         {
             if (!data.IsString)
             {
@@ -390,7 +390,7 @@ namespace EwokEVK
                     DataPlotEntry d = m_selections[1].Value;
                     CsvFile.DataEntry title = m_csvFile.getDataByKey(d.CheckBoxName);
                     removeFromSecondaryGraph(title.Title);
-                    addToPrimaryGraph(ref title, d.Index);
+                    addToPrimaryGraph(title, d.Index);
                 }
             }
             catch (Exception e)
@@ -408,7 +408,7 @@ namespace EwokEVK
                 DataPlotEntry d = m_selections[0].Value;
                 CsvFile.DataEntry title = m_csvFile.getDataByKey(d.CheckBoxName);
                 removeFromPrimaryGraph(title.Title);
-                addToSecondaryGraph(ref title);
+                addToSecondaryGraph(title);
              }
             catch (Exception e)
             {

@@ -75,9 +75,9 @@ namespace EwokEVK
             // Setting IsChecked below raises Checked or Unchecked, and those handlers call update
             // on these helpers. So the helpers must exist before the checkboxes are set.
             m_sigmaCheckEnable =
-              new CheckBoxHelper(this.signallimitcheckenable, m_rangeSettings.SigmaCheckEnable);
+              new CheckBoxHelper(this.sigmalimitcheckenable, m_rangeSettings.SigmaCheckEnable);
             m_signalCheckEnable =
-              new CheckBoxHelper(this.sigmalimitcheckenable, m_rangeSettings.SignalCheckEnable);
+              new CheckBoxHelper(this.signallimitcheckenable, m_rangeSettings.SignalCheckEnable);
             this.sigmalimitcheckenable.IsChecked = 
                          m_rangeSettings.SigmaCheckEnable.getVal();
             this.signallimitcheckenable.IsChecked =

@@ -5,8 +5,8 @@ using System.Windows.Media;
 using System.Threading;
 using System.ComponentModel;
 using API;
-using API.VL53L1_SERIAL_COMMS_DLL;
-using API.VL53L1_DeviceParameters;
+using static API.VL53L1_SERIAL_COMMS_DLL;
+using static API.VL53L1_DeviceParameters;
 using SensorModel;
 using GuiUtilities;
 using System.Collections.Generic;
@@ -16,7 +16,6 @@ using Utilities;
 using Microsoft.Win32;
 using SciChartUtilities;
 using System.Windows.Controls.Primitives;
-using AForge.Video.DirectShow;
 using System.Runtime.CompilerServices;
 
 namespace EwokEVK
@@ -280,8 +279,8 @@ namespace EwokEVK
                         // The display-mode fix-up and refreshes run either way.
                         if (ApplicationOnline)
                         {
-                            m_rangeSettings.RangingMode.setVal(RangingMode.RANGING_MODE_AUTONOMOUS);
-                            m_rangeSettings.OutputMode.setVal(OutputMode.OUTPUT_MODE_LEGACY_PEAK_AMPLITUDE);
+                            m_rangeSettings.RangingMode.setVal(RangingMode.MultiZone);
+                            m_rangeSettings.OutputMode.setVal(OutputMode.Strongest);
                         }
 
                         // Array display only has a layout for the listed ROI modes and
@@ -289,14 +288,14 @@ namespace EwokEVK
                         // that is in array display falls back to the heat map.
                         switch (m_rangeSettings.RoiMode.getVal())
                         {
-                            case RoiMode.ROI_MODE_4X4:
-                            case RoiMode.ROI_MODE_6X6:
-                            case RoiMode.ROI_MODE_8X8:
+                            case RoiMode.Roi2x2:
+                            case RoiMode.Roi3x3:
+                            case RoiMode.Roi4x4:
                                 break;
                             default:
                                 // set mode to heat map if in array mode
-                                if (m_rangeSettings.Opm3Display.getVal() == Mode3Display.MODE3_DISPLAY_ARRAY)
-                                    m_rangeSettings.Opm3Display.setVal(Mode3Display.MODE3_DISPLAY_HEAT_MAP);
+                                if (m_rangeSettings.Opm3Display.getVal() == Mode3Display.RoiArray)
+                                    m_rangeSettings.Opm3Display.setVal(Mode3Display.HeatMap);
                                 break;
                         }
 
@@ -629,7 +628,7 @@ namespace EwokEVK
         {
             get
             {
-                return m_rangeSettings.Opm3Display.getVal() == Mode3Display.MODE3_DISPLAY_DEPTH_MAP;
+                return m_rangeSettings.Opm3Display.getVal() == Mode3Display.DepthMap3D;
             }
             set { }
         }
@@ -638,7 +637,7 @@ namespace EwokEVK
         {
             get
             {
-                return m_rangeSettings.Opm3Display.getVal() == Mode3Display.MODE3_DISPLAY_MESH;
+                return m_rangeSettings.Opm3Display.getVal() == Mode3Display.MeshGrid3D;
             }
             set { }
         }
@@ -667,7 +666,7 @@ namespace EwokEVK
         {
             get
             {
-                return m_rangeSettings.Opm3Display.getVal() == Mode3Display.MODE3_DISPLAY_ARRAY;
+                return m_rangeSettings.Opm3Display.getVal() == Mode3Display.RoiArray;
             }
         }
 
@@ -675,7 +674,7 @@ namespace EwokEVK
         {
             get
             {
-                return m_rangeSettings.Opm3Display.getVal() == Mode3Display.MODE3_DISPLAY_HEAT_MAP;
+                return m_rangeSettings.Opm3Display.getVal() == Mode3Display.HeatMap;
             }
         }
 
@@ -727,22 +726,22 @@ namespace EwokEVK
         private void createArrayDisplay()
         {
             RoiMode roiMode = m_rangeSettings.RoiMode.getVal();
-            // Each fixed mode maps to a chart grid of half its zone width: 4x4 gives 2, 6x6 gives
-            // 3, 8x8 gives 4. An unlisted mode keeps the default of 2.
+            // Each fixed mode maps to a chart grid of its zone width: 2x2 gives 2, 3x3 gives
+            // 3, 4x4 gives 4. An unlisted mode keeps the default of 2.
             int dim = 2;
             bool createdisplay = false;
             switch (roiMode)
             {
-                case RoiMode.ROI_MODE_4X4:
+                case RoiMode.Roi2x2:
                     dim = 2;
                     break;
-                case RoiMode.ROI_MODE_6X6:
+                case RoiMode.Roi3x3:
                     dim = 3;
                     break;
-                case RoiMode.ROI_MODE_8X8:
+                case RoiMode.Roi4x4:
                     dim = 4;
                     break;
-                case RoiMode.ROI_MODE_USER_DEFINED:
+                case RoiMode.RoiCustom:
                     // A user-defined ROI list is laid out as a square grid sized by the integer
                     // square root of RoiCount. A count of 10 gives dim 3, so only 9 charts are
                     // created and the last ROI gets no chart.
@@ -750,7 +749,7 @@ namespace EwokEVK
                     break;
             }
             
-            if (roiMode == RoiMode.ROI_MODE_USER_DEFINED)
+            if (roiMode == RoiMode.RoiCustom)
             {
                 // A user-defined layout is rebuilt only when switching into custom mode or when
                 // the ROI count changes. A changed list with the same count keeps the existing

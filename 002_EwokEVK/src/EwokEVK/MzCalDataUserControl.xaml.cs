@@ -5,7 +5,7 @@ using System.Windows;
 using System.Windows.Controls;
 using Utilities;
 using System.Windows.Media;
-using API.VL53L1_SERIAL_COMMS_DLL;
+using static API.VL53L1_SERIAL_COMMS_DLL;
 using API;
 
 namespace EwokEVK
@@ -446,8 +446,8 @@ namespace EwokEVK
         {
             RoiMode mode = m_rangeSettings.RoiMode.getVal();
             bool result = (m_rangeSettings.roisPerMode(mode) == m_sensorSystem.AutoCal.Data.RoiCount);
-            // In quadrant mode the data counts as valid whatever the stored ROI count is.
-            if (mode == RoiMode.quadrant_mode)
+            // In the 2x2 (quadrant) mode the data counts as valid whatever the stored ROI count is.
+            if (mode == RoiMode.Roi2x2)
             {
                 // supports all roi modes
                 result = true;
@@ -591,11 +591,11 @@ namespace EwokEVK
         {
             get
             {
-                // True once crosstalk calibration has been reached: the xtalk_calibrated,
-                // dmax_calibrated or all_calibrated state.
-                bool result = (m_sensorSystem.AutoCal.SystemCalState == SensorModel.AutoCalibration.OverallCalState.xtalk_calibrated
-                             || m_sensorSystem.AutoCal.SystemCalState == SensorModel.AutoCalibration.OverallCalState.dmax_calibrated)
-                             || (m_sensorSystem.AutoCal.SystemCalState == SensorModel.AutoCalibration.OverallCalState.all_calibrated);
+                // True once crosstalk calibration has been reached: the XTalkCalibrated or
+                // OffsetCalibrated state.
+                bool result = (m_sensorSystem.AutoCal.SystemCalState == SensorModel.AutoCalibration.OverallCalState.XTalkCalibrated
+                             || m_sensorSystem.AutoCal.SystemCalState == SensorModel.AutoCalibration.OverallCalState.OffsetCalibrated)
+                             || (m_sensorSystem.AutoCal.SystemCalState == SensorModel.AutoCalibration.OverallCalState.OffsetCalibrated);
                 return result;
             }
             set { }

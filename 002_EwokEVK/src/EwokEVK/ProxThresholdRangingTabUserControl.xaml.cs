@@ -1,5 +1,5 @@
 using API;
-using API.VL53L1_SERIAL_COMMS_DLL;
+using static API.VL53L1_SERIAL_COMMS_DLL;
 using GuiUtilities;
 using SciChartUtilities;
 using SensorModel;
@@ -11,9 +11,6 @@ using System.Windows.Documents;
 using System.ComponentModel;
 using Utilities;
 using System.Windows.Threading;
-using TxDisplay;
-using VL53L1X_Zone_lib;
-using ROI_Zone_Lib;
 namespace EwokEVK
 {
     public partial class ProxThresholdRangingTabUserControl : UserControl, INotifyPropertyChanged
@@ -98,7 +95,7 @@ namespace EwokEVK
                     {
                         // The mode and tuning values are written, but none of them is saved or
                         // restored on unload, so they stay in effect after leaving the tab.
-                        m_rangeSettings.RangingMode.setVal(RangingMode.GPIO_HYSTERESIS_ZONE_MODE);
+                        m_rangeSettings.RangingMode.setVal(RangingMode.Proximity);
                         m_rangeSettings.TuningParamID.setVal(1032867);
                         m_rangeSettings.TuningParam.setVal(10240);
 

@@ -6,7 +6,7 @@ using System.Windows.Media;
 using Microsoft.Win32;
 using System.Drawing.Imaging;
 using System.Runtime.CompilerServices;
-using API.VL53L1_SERIAL_COMMS_DLL;
+using static API.VL53L1_SERIAL_COMMS_DLL;
 using GuiUtilities;
 using SensorModel;
 using Utilities;
@@ -331,8 +331,8 @@ namespace EwokEVK
             get
             {
                 // A calibration counts as done whether it was performed in this session or loaded.
-                return m_sensorSystem.AutoCal.RefSpadCalState == AutoCalibration.CalState.Calibrated
-                    || m_sensorSystem.AutoCal.RefSpadCalState == AutoCalibration.CalState.Loaded;
+                return m_sensorSystem.AutoCal.RefSpadCalState == AutoCalibration.CalState.AutoCal
+                    || m_sensorSystem.AutoCal.RefSpadCalState == AutoCalibration.CalState.LoadFromFile;
             }
         }
 
@@ -340,8 +340,8 @@ namespace EwokEVK
         {
             get
             {
-                return m_sensorSystem.AutoCal.XTalkCalState == AutoCalibration.CalState.Calibrated
-                    || m_sensorSystem.AutoCal.XTalkCalState == AutoCalibration.CalState.Loaded;
+                return m_sensorSystem.AutoCal.XTalkCalState == AutoCalibration.CalState.AutoCal
+                    || m_sensorSystem.AutoCal.XTalkCalState == AutoCalibration.CalState.LoadFromFile;
             }
         }
 
@@ -349,8 +349,8 @@ namespace EwokEVK
         {
             get
             {
-                return m_sensorSystem.AutoCal.OffsetCalState == AutoCalibration.CalState.Calibrated
-                    || m_sensorSystem.AutoCal.OffsetCalState == AutoCalibration.CalState.Loaded;
+                return m_sensorSystem.AutoCal.OffsetCalState == AutoCalibration.CalState.AutoCal
+                    || m_sensorSystem.AutoCal.OffsetCalState == AutoCalibration.CalState.LoadFromFile;
             }
         }
 

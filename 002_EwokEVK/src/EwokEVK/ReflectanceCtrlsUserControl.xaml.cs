@@ -4,14 +4,11 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using API;
-using API.VL53L1_SERIAL_COMMS_DLL;
+using static API.VL53L1_SERIAL_COMMS_DLL;
 using GuiUtilities;
 using SensorModel;
 using Utilities;
 using System.Windows.Threading;
-using VL53L1X_Zone_lib;
-using ROI_Zone_Lib;
-using TxDisplay;
 
 namespace EwokEVK
 {

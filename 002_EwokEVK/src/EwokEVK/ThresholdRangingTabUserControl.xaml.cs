@@ -82,18 +82,18 @@ namespace EwokEVK
                         {
                             // Calls setVal only when the mode differs, so showing the tab again in
                             // the right mode changes nothing on the device.
-                            if (m_rangeSettings.RangingMode.getVal() != VL53L1_SERIAL_COMMS_DLL.RangingMode.LOW_POWER_AUTO)
+                            if (m_rangeSettings.RangingMode.getVal() != VL53L1_SERIAL_COMMS_DLL.RangingMode.LowPowerAutonomous)
                         {
                                 // Application ranging mode must be this mode
-                                m_rangeSettings.RangingMode.setVal(VL53L1_SERIAL_COMMS_DLL.RangingMode.LOW_POWER_AUTO); // Device modes must track app settings if changed
+                                m_rangeSettings.RangingMode.setVal(VL53L1_SERIAL_COMMS_DLL.RangingMode.LowPowerAutonomous); // Device modes must track app settings if changed
                             }
                         }
                         else
                         {
-                            if (m_rangeSettings.RangingMode.getVal() != VL53L1_SERIAL_COMMS_DLL.RangingMode.AUTONOMOUS)
+                            if (m_rangeSettings.RangingMode.getVal() != VL53L1_SERIAL_COMMS_DLL.RangingMode.Autonomous)
                             {
                                 // Application ranging mode must be this mode
-                                m_rangeSettings.RangingMode.setVal(VL53L1_SERIAL_COMMS_DLL.RangingMode.AUTONOMOUS); // Device modes must track app settings if changed
+                                m_rangeSettings.RangingMode.setVal(VL53L1_SERIAL_COMMS_DLL.RangingMode.Autonomous); // Device modes must track app settings if changed
                             }
                         }
                     }

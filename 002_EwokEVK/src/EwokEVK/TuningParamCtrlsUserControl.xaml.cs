@@ -9,9 +9,9 @@ namespace EwokEVK
 	using System.Windows;
 
 	using API;
-	using global::EwokEVK.GuiUtilities;
-	using global::EwokEVK.SensorModel;
-	using global::EwokEVK.Utilities;
+	using global::GuiUtilities;
+	using global::SensorModel;
+	using global::Utilities;
 
 	public partial class TuningParamCtrlsUserControl : System.Windows.Controls.UserControl, INotifyPropertyChanged
 	{

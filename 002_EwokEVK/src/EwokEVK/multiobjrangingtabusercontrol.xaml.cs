@@ -438,8 +438,8 @@ namespace EwokEVK
                         if (ApplicationOnline)
                         {
                             // Set to timed ranging.
-                            m_rangeSettings.RangingMode.setVal(VL53L1_SERIAL_COMMS_DLL.RangingMode.TIMED);
-                            m_rangeSettings.OutputMode.setVal(VL53L1_SERIAL_COMMS_DLL.OutputMode.ALL);
+                            m_rangeSettings.RangingMode.setVal(VL53L1_SERIAL_COMMS_DLL.RangingMode.Ranging);
+                            m_rangeSettings.OutputMode.setVal(VL53L1_SERIAL_COMMS_DLL.OutputMode.All);
                         }
                         // Refresh the gui.
                         refreshRangeDisplay();

@@ -222,7 +222,7 @@ namespace EwokEVK
                                                 // mode unchanged.
                                                 if (val == (Int32)MzDisplayMode.Array)
                                                 {
-                                                    MainWindow.SensorSystem.rangeSettings().Opm3Display.setVal(API.VL53L1_DeviceParameters.Mode3Display.Numerical);
+                                                    MainWindow.SensorSystem.rangeSettings().Opm3Display.setVal(API.VL53L1_DeviceParameters.Mode3Display.RoiArray);
                                                 }
                                                 else
                                                     if (val == (Int32)MzDisplayMode.HeatMap)
@@ -232,7 +232,7 @@ namespace EwokEVK
                                                     else
                                                         if( val == (Int32)MzDisplayMode.Display3D)
                                                         {
-                                                            MainWindow.SensorSystem.rangeSettings().Opm3Display.setVal(API.VL53L1_DeviceParameters.Mode3Display.ThreeDimensional);
+                                                            MainWindow.SensorSystem.rangeSettings().Opm3Display.setVal(API.VL53L1_DeviceParameters.Mode3Display.DepthMap3D);
                                                         }
                                             }
                                             else

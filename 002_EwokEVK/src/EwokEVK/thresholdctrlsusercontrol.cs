@@ -1,4 +1,4 @@
-using API.VL53L1_SERIAL_COMMS_DLL;
+using static API.VL53L1_SERIAL_COMMS_DLL;
 using GuiUtilities;
 using SensorModel;
 using System;
@@ -333,7 +333,7 @@ namespace EwokEVK
                 // Both autonomous variants count, so threshold controls are shown and enabled for
                 // either one.
                 return (m_rangeSettings.RangingMode.getVal() == RangingMode.Autonomous) ||
-                       (m_rangeSettings.RangingMode.getVal() == RangingMode.AutonomousLite);
+                       (m_rangeSettings.RangingMode.getVal() == RangingMode.LowPowerAutonomous);
             }
         }
 

@@ -42,7 +42,7 @@ namespace   SensorModel
         AttemptingConnection, FlashingFw, Reconnect,  
         Success, NucleoNotDetected, ComPortUnknown, Failed }
 
-    public enum Mode {Ranging, Histogram}
+    public enum Mode {Ranging, Histogram, Calibrate}
 
     /// <summary>
     /// System data held by the range settings; nothing is stored in it yet.
