@@ -4,10 +4,7 @@ using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
 
-using API = VL53L1SensorSystemLib;
 using WPFUtilities = SciChartUtilities;
-using SensorModel = SensorModel;
-using Utilities = Utilities;
 using SciCharts = SciChart.Charting.Visuals.Axes;
 using SciChartms = SciChart.Charting.Model;
 using SciChartmsd = SciChart.Charting.Model.DataSeries;
@@ -127,10 +124,10 @@ namespace SciChartUtilities
             // 2016-11-07
 
             // SciChart logic
-            m_rangeThreshPlotData = new SciChartmsd.XyDataSeries<int, Single>[3];
+            m_rangeThreshPlotData = new SciChartmsd.XyDataSeries<int, Single>[4];
             // range data series
             m_rangeThreshPlotData[0] = new SciChartmsd.XyDataSeries<int, Single>(displaySampleCount) { SeriesName = "Range(cm)", FifoCapacity=100};
-            // Only slot 0 of the three-slot array is filled here. displayData(Single[]) needs
+            // Only slot 0 of the four-slot array is filled here. displayData(Single[]) needs
             // initialiseGraphs(dataTitles, ...) to have run first, or it throws on the empty slots
             // and shows the error box.
             RenderableSeries0.DataSeries = m_rangeThreshPlotData[0];

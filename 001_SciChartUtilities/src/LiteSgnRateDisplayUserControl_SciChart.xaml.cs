@@ -4,10 +4,7 @@ using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
 
-using API = VL53L1SensorSystemLib;
 using WPFUtilities = SciChartUtilities;
-using SensorModel = SensorModel;
-using Utilities = Utilities;
 using SciCharts = SciChart.Charting.Visuals.Axes;
 using SciChartms = SciChart.Charting.Model;
 using SciChartmsd = SciChart.Charting.Model.DataSeries;
@@ -123,7 +120,7 @@ namespace SciChartUtilities
             int displaySampleCount = m_sensorSystem.DisplaySamplesSetting.getVal();
 
             // SciChart logic
-            m_ratePlotData = new SciChartmsd.XyDataSeries<int, Single>[3];
+            m_ratePlotData = new SciChartmsd.XyDataSeries<int, Single>[4];
             // range data series
             m_ratePlotData[0] = new SciChartmsd.XyDataSeries<int, Single>(displaySampleCount) { SeriesName = "Signal Rate(mcps)", FifoCapacity=100};
             // Only slot 0 of the array is ever filled or used.

@@ -144,9 +144,9 @@ namespace SciChartUtilities
 
         public void refresh(object sender, RoutedEventArgs e)
         {
-            // Redraws only when the 3D display setting is StarRanging, and otherwise ignores the
+            // Redraws only when the 3D display setting is MeshGrid3D, and otherwise ignores the
             // event.
-            if (m_rangeSettings.Opm3Display.getVal() == VL53L1_DeviceParameters.Mode3Display.StarRanging)
+            if (m_rangeSettings.Opm3Display.getVal() == VL53L1_DeviceParameters.Mode3Display.MeshGrid3D)
             {
                 refreshDisplay();
             }
@@ -170,18 +170,18 @@ namespace SciChartUtilities
 
             try
             {
-                // The side length is 2 * zones-per-side + 1: Normal 2 gives 5 (the default),
-                // Simple 3 gives 7, and Center 4 gives 9. Programmable and Optimized use 17 to
+                // The side length is 2 * zones-per-side + 1: Roi2x2 2 gives 5 (the default),
+                // Roi3x3 3 gives 7, and Roi4x4 4 gives 9. RoiCustom and Roi10x10 use 17 to
                 // cover SPAD positions 0..16.
-                if (roiMode == VL53L1_SERIAL_COMMS_DLL.RoiMode.Simple)
+                if (roiMode == VL53L1_SERIAL_COMMS_DLL.RoiMode.Roi3x3)
                 {
                     xAxisSize = 7.0f;
                 }
-                else if (roiMode == VL53L1_SERIAL_COMMS_DLL.RoiMode.Center)
+                else if (roiMode == VL53L1_SERIAL_COMMS_DLL.RoiMode.Roi4x4)
                 {
                     xAxisSize = 9.0f;
                 }
-                else if ((roiMode == VL53L1_SERIAL_COMMS_DLL.RoiMode.Programmable) || (roiMode == VL53L1_SERIAL_COMMS_DLL.RoiMode.Optimized))
+                else if ((roiMode == VL53L1_SERIAL_COMMS_DLL.RoiMode.RoiCustom) || (roiMode == VL53L1_SERIAL_COMMS_DLL.RoiMode.Roi10x10))
                 {
                     xAxisSize = 17.0f;
                 }
@@ -212,7 +212,7 @@ namespace SciChartUtilities
                         float zPosition = 0;
 
                         // using roiId instead of index - if it is the first ROI, then the ROI ID is 0 & 7, and the index would not account for the second ROI
-                        if (((roiMode == VL53L1_SERIAL_COMMS_DLL.RoiMode.Programmable) || (roiMode == VL53L1_SERIAL_COMMS_DLL.RoiMode.Optimized)) && (rangeData[distVal].roiId < m_rangeSettings.RoiList.Count))
+                        if (((roiMode == VL53L1_SERIAL_COMMS_DLL.RoiMode.RoiCustom) || (roiMode == VL53L1_SERIAL_COMMS_DLL.RoiMode.Roi10x10)) && (rangeData[distVal].roiId < m_rangeSettings.RoiList.Count))
                         {
                             calculateXZVals(m_rangeSettings.RoiList[(int)rangeData[distVal].roiId], ref xPosition, ref zPosition);
                         }
@@ -268,14 +268,14 @@ namespace SciChartUtilities
             m_pointLineDataSeries = new XyzDataSeries3D<double>();
             m_pointLineDataSeries.SeriesName = "LineSeries";
 
-            // Programmable and Optimized match no branch and get an empty line series. The series
+            // RoiCustom and Roi10x10 match no branch and get an empty line series. The series
             // is a new object on every call, so PointLineData must be raised afterwards for the
             // binding to pick it up.
-            if (roiMode == VL53L1_SERIAL_COMMS_DLL.RoiMode.Normal)
+            if (roiMode == VL53L1_SERIAL_COMMS_DLL.RoiMode.Roi2x2)
             {
                 // Each point is (x, height, z). x is the mesh's second index times 16/(size-1),
                 // and z is the first index times the same factor, which places the lines on the
-                // 0..16 AxisRange. Normal has size 5, so the factor is 4: index 1 gives 4 and
+                // 0..16 AxisRange. Roi2x2 has size 5, so the factor is 4: index 1 gives 4 and
                 // index 3 gives 12. The fifth point repeats the first to close the square.
                 m_pointLineDataSeries.Append(4, meshDataSeries[1, 1], 4, new PointMetadata3D(lightGray));
                 m_pointLineDataSeries.Append(12, meshDataSeries[1, 3], 4, new PointMetadata3D(lightGray));
@@ -283,9 +283,9 @@ namespace SciChartUtilities
                 m_pointLineDataSeries.Append(4, meshDataSeries[3, 1], 12, new PointMetadata3D(lightGray));
                 m_pointLineDataSeries.Append(4, meshDataSeries[1, 1], 4, new PointMetadata3D(lightGray));
             }
-            else if (roiMode == VL53L1_SERIAL_COMMS_DLL.RoiMode.Simple)
+            else if (roiMode == VL53L1_SERIAL_COMMS_DLL.RoiMode.Roi3x3)
             {
-                // Simple has size 7, so the factor is 16/6 and indices 1, 3, 5 give 2.67, 8 and
+                // Roi3x3 has size 7, so the factor is 16/6 and indices 1, 3, 5 give 2.67, 8 and
                 // 13.33. The points snake along the rows and then back along the columns, so one
                 // polyline draws the whole grid, repeating cells where it turns.
                 m_pointLineDataSeries.Append(2.67, meshDataSeries[1, 1], 2.67, new PointMetadata3D(lightGray));
@@ -308,9 +308,9 @@ namespace SciChartUtilities
                 m_pointLineDataSeries.Append(2.67, meshDataSeries[3, 1], 8d, new PointMetadata3D(lightGray));
                 m_pointLineDataSeries.Append(2.67, meshDataSeries[1, 1], 2.67, new PointMetadata3D(lightGray));
             }
-            else if (roiMode == VL53L1_SERIAL_COMMS_DLL.RoiMode.Center)
+            else if (roiMode == VL53L1_SERIAL_COMMS_DLL.RoiMode.Roi4x4)
             {
-                // Center has size 9, so the factor is 2 and indices 1, 3, 5, 7 give 2, 6, 10 and
+                // Roi4x4 has size 9, so the factor is 2 and indices 1, 3, 5, 7 give 2, 6, 10 and
                 // 14. The rows are traced first, then the columns in a snake.
                 m_pointLineDataSeries.Append(2, meshDataSeries[1, 1], 2d, new PointMetadata3D(lightGray));
                 m_pointLineDataSeries.Append(6, meshDataSeries[1, 3], 2d, new PointMetadata3D(lightGray));
@@ -357,24 +357,24 @@ namespace SciChartUtilities
             uint maxCount = 4;
             uint numbSamplesinY = 4;
 
-            if (roiMode == VL53L1_SERIAL_COMMS_DLL.RoiMode.Normal)
+            if (roiMode == VL53L1_SERIAL_COMMS_DLL.RoiMode.Roi2x2)
             {
                 maxCount = 4;
                 numbSamplesinY = 4;
             }
-            else if (roiMode == VL53L1_SERIAL_COMMS_DLL.RoiMode.Simple)
+            else if (roiMode == VL53L1_SERIAL_COMMS_DLL.RoiMode.Roi3x3)
             {
                 maxCount = 6;
                 numbSamplesinY = 6;
             }
-            else if (roiMode == VL53L1_SERIAL_COMMS_DLL.RoiMode.Center)
+            else if (roiMode == VL53L1_SERIAL_COMMS_DLL.RoiMode.Roi4x4)
             {
                 maxCount = 8;
                 numbSamplesinY = 8;
             }
 
             // Indices start at 1 and stop before maxCount, so the outer border of the mesh is
-            // never filled. Programmable and Optimized keep the Normal limits of 4, so on their
+            // never filled. RoiCustom and Roi10x10 keep the Roi2x2 limits of 4, so on their
             // 17-wide mesh only indices 1 to 3 are touched.
             for (int yVal = 1; yVal < numbSamplesinY; ++yVal)
             {
@@ -460,15 +460,15 @@ namespace SciChartUtilities
         {
             uint roiCellsDim = 2;
 
-            if (roiMode == VL53L1_SERIAL_COMMS_DLL.RoiMode.Simple)
+            if (roiMode == VL53L1_SERIAL_COMMS_DLL.RoiMode.Roi3x3)
             {
                 roiCellsDim = 3;
             }
-            else if (roiMode == VL53L1_SERIAL_COMMS_DLL.RoiMode.Center)
+            else if (roiMode == VL53L1_SERIAL_COMMS_DLL.RoiMode.Roi4x4)
             {
                 roiCellsDim = 4;
             }
-            else if ((roiMode == VL53L1_SERIAL_COMMS_DLL.RoiMode.Programmable) || (roiMode == VL53L1_SERIAL_COMMS_DLL.RoiMode.Optimized))
+            else if ((roiMode == VL53L1_SERIAL_COMMS_DLL.RoiMode.RoiCustom) || (roiMode == VL53L1_SERIAL_COMMS_DLL.RoiMode.Roi10x10))
             {
                 // The grid side is the truncated square root of RoiCount, so 16 zones give 4.
                 roiCellsDim = (uint)Math.Sqrt(m_rangeSettings.RoiCount);
@@ -512,15 +512,15 @@ namespace SciChartUtilities
         {
             uint roiCellsDim = 1;
 
-            if (roiMode == VL53L1_SERIAL_COMMS_DLL.RoiMode.Simple)
+            if (roiMode == VL53L1_SERIAL_COMMS_DLL.RoiMode.Roi3x3)
             {
                 roiCellsDim = 2;
             }
-            else if (roiMode == VL53L1_SERIAL_COMMS_DLL.RoiMode.Center)
+            else if (roiMode == VL53L1_SERIAL_COMMS_DLL.RoiMode.Roi4x4)
             {
                 roiCellsDim = 3;
             }
-            else if ((roiMode == VL53L1_SERIAL_COMMS_DLL.RoiMode.Programmable) || (roiMode == VL53L1_SERIAL_COMMS_DLL.RoiMode.Optimized))
+            else if ((roiMode == VL53L1_SERIAL_COMMS_DLL.RoiMode.RoiCustom) || (roiMode == VL53L1_SERIAL_COMMS_DLL.RoiMode.Roi10x10))
             {
                 roiCellsDim = (uint)Math.Sqrt(m_rangeSettings.RoiCount) - 1;
             }
@@ -538,7 +538,7 @@ namespace SciChartUtilities
         private void clearDisplay()
         {
             // Swaps in a new empty 17x17 mesh and an empty line series. Since 17 matches only
-            // Programmable and Optimized, the next displayData in any other mode allocates again.
+            // RoiCustom and Roi10x10, the next displayData in any other mode allocates again.
             m_meshDataSeries = new UniformGridDataSeries3D<double>(17, 17);
             m_pointLineDataSeries = new XyzDataSeries3D<double>();
 
@@ -569,11 +569,11 @@ namespace SciChartUtilities
                 // Dividing by cAxisIncrement keeps the gridline spacing counted in cells. With the
                 // increment at 1, the deltas are 8, 5 and 4.
                 int axisMajorDelta = (int)(8 / cAxisIncrement);
-                if (roiMode == VL53L1_SERIAL_COMMS_DLL.RoiMode.Simple)
+                if (roiMode == VL53L1_SERIAL_COMMS_DLL.RoiMode.Roi3x3)
 				{
                     axisMajorDelta = (int)(5 / cAxisIncrement);
                 }
-                else if (roiMode == VL53L1_SERIAL_COMMS_DLL.RoiMode.Center)
+                else if (roiMode == VL53L1_SERIAL_COMMS_DLL.RoiMode.Roi4x4)
                 {
                     axisMajorDelta = (int)(4 / cAxisIncrement);
 

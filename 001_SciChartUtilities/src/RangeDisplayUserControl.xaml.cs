@@ -15,7 +15,6 @@ using SciChart.Charting3D.Visuals;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.ComponentModel;
-using VL53L1SensorSystemLib;
 using Utilities;
 using System.Reflection;
 using API;

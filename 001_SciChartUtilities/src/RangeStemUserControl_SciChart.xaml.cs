@@ -511,7 +511,7 @@ namespace SciChartUtilities
             get
             {
                 // Multi-zone mode selects the shorter two-line label in DisplayData.
-                return m_rangeSettings.RangingMode.getVal() == VL53L1_SERIAL_COMMS_DLL.RangingMode.MULTI_ZONE;
+                return m_rangeSettings.RangingMode.getVal() == VL53L1_SERIAL_COMMS_DLL.RangingMode.MultiZone;
             }   //  MultiZoneRanging()
         }   //  MultiZoneRanging
     #endregion property

@@ -4,8 +4,8 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using API.VL53L1_DeviceParameters;
-using API.VL53L1_SERIAL_COMMS_DLL;
+using static API.VL53L1_DeviceParameters;
+using static API.VL53L1_SERIAL_COMMS_DLL;
 using SciChart.Charting;
 using SciChart.Charting.Visuals;
 using SciChart.Charting.Visuals.Axes;
@@ -203,12 +203,12 @@ namespace SciChartUtilities
                 RoiMode roiMode = m_rangeSettings.RoiMode.getVal();
                 // 8 is default = 16 x 16 ROIs
                 int axisMajorDelta = 8;
-                if (roiMode == RoiMode.Moveable || NinePointFlatSurfaceDetect)
+                if (roiMode == RoiMode.Roi3x3 || NinePointFlatSurfaceDetect)
                 {
                     // 5.33 = 3 x 3 ROIs
                     axisMajorDelta = 5;
                 }
-                else if (roiMode == RoiMode.Scanning)
+                else if (roiMode == RoiMode.Roi4x4)
                 {
                     //4 = 4 x 4 ROIs
                     axisMajorDelta = 4;
@@ -330,7 +330,7 @@ namespace SciChartUtilities
          public void refresh(object sender, RoutedEventArgs e)
           {
               // Refreshes only while the 3D display is selected.
-              if (m_rangeSettings.Opm3Display.getVal() == Mode3Display.ThreeD)
+              if (m_rangeSettings.Opm3Display.getVal() == Mode3Display.DepthMap3D)
               {
                   refreshDisplay();
               }
@@ -352,17 +352,17 @@ namespace SciChartUtilities
             {
 
 
-                if (roiMode == RoiMode.Moveable || NinePointFlatSurfaceDetect)
+                if (roiMode == RoiMode.Roi3x3 || NinePointFlatSurfaceDetect)
                 {
                     roiSize = 5.33f;
                 }
 
-                else if (roiMode == RoiMode.Scanning)
+                else if (roiMode == RoiMode.Roi4x4)
                 {
                     roiSize = 4;
                 }
                
-                    else if (roiMode == RoiMode.CustomRoi || roiMode == RoiMode.Universal)
+                    else if (roiMode == RoiMode.RoiCustom || roiMode == RoiMode.Roi10x10)
                     {
                     // The 16 plot units are split into sqrt(RoiCount) cells: 9 ROIs give 5.33 and
                     // 16 give 4. Nine-point detection takes the first branch, which gives the same
@@ -392,9 +392,9 @@ namespace SciChartUtilities
                          float zPos = 0.0f;
                          // A ROI id inside RoiList takes its position from the ROI rectangle. Any
                          // other id falls back to the fixed-grid formula using roiSize.
-                         if (roiMode == RoiMode.CustomRoi && rangeData[i].roiId < m_rangeSettings.RoiList.Count)
+                         if (roiMode == RoiMode.RoiCustom && rangeData[i].roiId < m_rangeSettings.RoiList.Count)
                          {
-                             if (m_rangeSettings.OutputMode.getVal() == OutputMode.Multizone)
+                             if (m_rangeSettings.OutputMode.getVal() == OutputMode.All)
                              {
                                  calculateXZVals(m_rangeSettings.RoiList[(int)rangeData[i].roiId], rangeData[i].objectId, out xPos, out zPos);
                              }
@@ -403,11 +403,11 @@ namespace SciChartUtilities
                                  calculateXZVals(m_rangeSettings.RoiList[(int)rangeData[i].roiId], out xPos, out zPos);
                              }
                          }
-                         else if (roiMode == RoiMode.Universal && rangeData[i].roiId < m_rangeSettings.RoiList.Count)
+                         else if (roiMode == RoiMode.Roi10x10 && rangeData[i].roiId < m_rangeSettings.RoiList.Count)
                          {
                              calculateXZVals(m_rangeSettings.RoiList[(int)rangeData[i].roiId], out xPos, out zPos);
                          }
-                         else if (m_rangeSettings.OutputMode.getVal() == OutputMode.Multizone)
+                         else if (m_rangeSettings.OutputMode.getVal() == OutputMode.All)
                              {
                                  calculateXZVals(roiMode, (uint) rangeData[i].roiId, rangeData[i].objectId, roiSize, out xPos, out zPos);
                          }
@@ -430,12 +430,12 @@ namespace SciChartUtilities
                  // The line series is replaced each frame, but it is published only by the
                  // branches that fill it or by clearLineDisplay.
                  m_pointLineData = new XyzDataSeries3D<double>();
-                 if (m_generalSettings.FlatSurfaceDetectMode.getVal() == SensorModel.FlatSurfaceDetector.Mode.FiveZone)
+                 if (m_generalSettings.FlatSurfaceDetectMode.getVal() == SensorModel.FlatSurfaceDetector.Mode.FivePtDetect)
                  {
                      
                      // Five-zone lines need exactly five ROIs with all five readings plotted.
                      // Otherwise the lines are cleared.
-                     if (roiMode == RoiMode.CustomRoi && m_rangeSettings.RoiCount == 5 && m_impulseRangeData.Count == 5)
+                     if (roiMode == RoiMode.RoiCustom && m_rangeSettings.RoiCount == 5 && m_impulseRangeData.Count == 5)
                      {
                          // The point-line series joins points in append order, so the order of
                          // zone indices below decides which zones are linked. A repeated point
@@ -482,11 +482,11 @@ namespace SciChartUtilities
                        clearLineDisplay();
                      }
                  }
-                 else if (m_generalSettings.FlatSurfaceDetectMode.getVal() == SensorModel.FlatSurfaceDetector.Mode.ThreeZone)
+                 else if (m_generalSettings.FlatSurfaceDetectMode.getVal() == SensorModel.FlatSurfaceDetector.Mode.FivePtDetectX)
                  {
-                     // Same checks as five-zone mode, followed by twelve points in a fixed zone
+                     // Same checks as FivePtDetect mode, followed by twelve points in a fixed zone
                      // order.
-                     if (roiMode == RoiMode.CustomRoi && m_rangeSettings.RoiCount == 5 && m_impulseRangeData.Count == 5)
+                     if (roiMode == RoiMode.RoiCustom && m_rangeSettings.RoiCount == 5 && m_impulseRangeData.Count == 5)
                      {
                          m_pointLineData.SeriesName = "LineSeries";
                          m_pointLineData.Append(m_impulseRangeData.XValues[0], m_impulseRangeData.YValues[0], m_impulseRangeData.ZValues[0], new PointMetadata3D(rangeColour(rangeData[0].trueRange_cm), 1, false, null));
@@ -509,11 +509,11 @@ namespace SciChartUtilities
                          clearLineDisplay();
                      }
                  }
-                 else if (m_generalSettings.FlatSurfaceDetectMode.getVal() == SensorModel.FlatSurfaceDetector.Mode.NinePoint)
+                 else if (m_generalSettings.FlatSurfaceDetectMode.getVal() == SensorModel.FlatSurfaceDetector.Mode.NinePtDetect)
                  {
                      // Nine-point lines need exactly nine ROIs and nine plotted points, because
                      // the interpolation indices run 0..8.
-                     if (roiMode == RoiMode.CustomRoi && m_rangeSettings.RoiCount == 9 && m_impulseRangeData.Count == 9)
+                     if (roiMode == RoiMode.RoiCustom && m_rangeSettings.RoiCount == 9 && m_impulseRangeData.Count == 9)
                      {
                          m_pointLineData.SeriesName = "LineSeries";
                          for (int line = 0; line < m_ninePtinterpolationLines.Count; line++)
@@ -641,12 +641,12 @@ namespace SciChartUtilities
             bool updateRoiGrid = false;
             try
             {
-                if (roiMode == RoiMode.Moveable || NinePointFlatSurfaceDetect)
+                if (roiMode == RoiMode.Roi3x3 || NinePointFlatSurfaceDetect)
                 {
                     roiSize = 3;
                     totalSize = 9;
                 }
-                else if (roiMode == RoiMode.Scanning)
+                else if (roiMode == RoiMode.Roi4x4)
                 {
                     roiSize = 4;
                     totalSize = 16; 
@@ -659,7 +659,7 @@ namespace SciChartUtilities
                 // In this method roiSize is the number of rows, not the cell width. Grids of 2, 3
                 // or 4 rows give a spacing of 8, 5.33 or 4 over the 16-wide plot.
                 float majorDelta = 16 / (roiSize);
-                if (roiMode == RoiMode.CustomRoi || roiMode == RoiMode.Universal)
+                if (roiMode == RoiMode.RoiCustom || roiMode == RoiMode.Roi10x10)
                 {
                        // newRoiList is evaluated first, so its stored count is refreshed on every
                        // pass, even when the custom flag alone would force a rebuild.
@@ -667,13 +667,13 @@ namespace SciChartUtilities
                        {
                            totalSize = m_rangeSettings.RoiList.Count;
                            // roiSize is the truncated row count here: five ROIs give 2 and nine
-                           // give 3. It feeds the corner label ids for universal mode.
+                           // give 3. It feeds the corner label ids for Roi10x10 mode.
                            roiSize = (int)Math.Sqrt(totalSize);
 
                            // Custom grids are drawn from the ROI rectangles, so the axis keeps a
                            // fixed spacing of 8 instead of 16 / rows.
                            majorDelta = 8;
-                           m_oldRoiList = m_rangeSettings.RoiList;
+                           m_oldRoiList = new List<VL53L1_ROI>(m_rangeSettings.RoiList);
                            m_customRoi = true;
                            updateRoiGrid = true;
                         }
@@ -690,7 +690,7 @@ namespace SciChartUtilities
                     NumericAxis3D xAxis = new NumericAxis3D();
                     xAxis.Style = FindResource("AxisStyle") as Style;
                     xAxis.VisibleRange = new DoubleRange(0, cXZPlotOffset * 2);
-                    xAxis.MajorDelta = majorDelta;
+                    xAxis.MajorDelta = (double)majorDelta;
                     xAxis.AutoTicks = false;
                     xAxis.DrawMinorTicks = false;
                     xAxis.DrawMajorTicks = false;
@@ -720,7 +720,7 @@ namespace SciChartUtilities
                         SciChart.Viewport3D.RootEntity.Children.Remove(text);
                     }
                     SciChart.InvalidateElement();
-                    if (roiMode == RoiMode.CustomRoi || roiMode == RoiMode.Universal)
+                    if (roiMode == RoiMode.RoiCustom || roiMode == RoiMode.Roi10x10)
                     {
                         generateRoiGrid(m_rangeSettings.RoiList, cXZPlotOffset * 2);
                     }
@@ -734,7 +734,7 @@ namespace SciChartUtilities
 
                         int fontSize = 12;
                         m_roiAnnotationData = new List<RoiAnnotation>();
-                        if ((m_rangeSettings.RoiMode.getVal() != RoiMode.CustomRoi))
+                        if ((m_rangeSettings.RoiMode.getVal() != RoiMode.RoiCustom))
                         {
 
                             // Corner labels follow the reversed zone order of getRoiCoords. Zone 0
@@ -991,18 +991,18 @@ namespace SciChartUtilities
         private void getRoiCoords(RoiMode roiMode, uint roiId, float roiSize, out float xPos, out float zPos)
         {
             // Rows must match the layout that displayData used for roiSize, or points fall outside
-            // their drawn cells. For custom and universal modes the square root is truncated, so
+            // their drawn cells. For RoiCustom and Roi10x10 modes the square root is truncated, so
             // five ROIs give 2 rows.
             uint rows = 2;
-            if (roiMode == RoiMode.Moveable || NinePointFlatSurfaceDetect)
+            if (roiMode == RoiMode.Roi3x3 || NinePointFlatSurfaceDetect)
             {
                 rows = 3;
             }
-            else if (roiMode == RoiMode.Scanning)
+            else if (roiMode == RoiMode.Roi4x4)
             {
                 rows = 4;
             }
-            else if (roiMode == RoiMode.CustomRoi || roiMode == RoiMode.Universal)
+            else if (roiMode == RoiMode.RoiCustom || roiMode == RoiMode.Roi10x10)
             {
                 rows = (uint)Math.Sqrt(m_rangeSettings.RoiCount);
                 
@@ -1027,7 +1027,7 @@ namespace SciChartUtilities
         {
             get
             {
-                return m_rangeSettings.RoiMode.getVal() == RoiMode.CustomRoi && m_generalSettings.FlatSurfaceDetectMode.getVal() == SensorModel.FlatSurfaceDetector.Mode.NinePoint;
+                return m_rangeSettings.RoiMode.getVal() == RoiMode.RoiCustom && m_generalSettings.FlatSurfaceDetectMode.getVal() == SensorModel.FlatSurfaceDetector.Mode.NinePtDetect;
             }
         }
         #endregion 

@@ -1,4 +1,4 @@
-namespace EwokEVK
+namespace SciChartUtilities
 {
     /// <summary>
     /// Identifiers of the range data.
