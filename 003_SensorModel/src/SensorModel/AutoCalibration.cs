@@ -1270,7 +1270,7 @@ namespace SensorModel
                 m_calData.save(deviceId,
                 m_rangeSettings.RangingMode.getVal(),
                 m_rangeSettings.VL53L1Device.getVal(),
-                new VL53L1_ROI((uint)m_rangeSettings.RoiLeft.getVal(), (uint)m_rangeSettings.RoiRight.getVal(), (uint)m_rangeSettings.RoiTop.getVal(), (uint)m_rangeSettings.RoiBottom.getVal()));
+                getRoi());
             }
             // File info is refreshed after the write so that later prompts and checks see the file
             // just saved.

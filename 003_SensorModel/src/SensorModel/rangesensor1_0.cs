@@ -385,7 +385,7 @@ namespace SensorModel
                         // Single-object modes log only ROI1, that is object 0.
                         if (obj == 0)
                         {
-                            if (m_vl53l1x)
+                            if (m_vl53l1x && m_rangeSettings.RangingMode.getVal() != RangingMode.Proximity)
                             {
                                 m_rangeDataLog.addData(new VL53L1XRangeLogData(
                                     rangeData[0].count, rangeData[0].dataLogCount, rangeData[0].trueRange_cm, rangeData[0].trueRangeStdDev, rangeData[0].signalRate_Mcps, rangeData[0].ambientRate_Mcps,

@@ -1,0 +1,51 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization;
+using Xunit;
+
+namespace SensorModel.Tests
+{
+    public class CalibrationTests : SimulatedSensorTest
+    {
+        [Fact]
+        public void CalibratesAtTheHeightGivenAndTheSavedCalibrationCorrectsRangingAfterReconnect()
+        {
+            Connect();   // Proximity, the default mode
+            TargetMm = 162;   // what the sensor measures of a target placed at the calibration height
+            Set(Settings.OffsetCalHeight, 150);
+            Environment.SetEnvironmentVariable("VL53L1_SIM_XTALK_KCPS", "12.5");
+            var autoCal = Sensor.AutoCal;
+            // AutoCalibration only checks that the SensorSystem singleton exists; that can't be built
+            // under Mono (PresentationCore), so it gets one whose constructor has not run.
+            typeof(AutoCalibration).GetField("m_sensorSystem", BindingFlags.NonPublic | BindingFlags.Instance)
+                .SetValue(autoCal, FormatterServices.GetUninitializedObject(typeof(SensorSystem)));
+
+            autoCal.performRefSpadAutoCal();
+            autoCal.performXTalkAutoCal();
+            autoCal.performOffsetAutoCal();
+
+            Assert.Equal(AutoCalibration.OverallCalState.OffsetCalibrated, autoCal.SystemCalState);
+            var cal = autoCal.Data;
+            Assert.NotEqual(0, cal.RefSpadEnableCount);
+            Assert.Equal(cal.RefSpadEnableCount, cal.RefSpadEnables.Sum(b => Convert.ToString(b, 2).Count(c => c == '1')));
+            Assert.Equal(12.5f, cal.XTalkPlaneOffset_kcps);
+            Assert.Equal(150 - 162, cal.InnerOffset);
+
+            // Next session: the sensor boots uncalibrated; the calibration file saved above is
+            // loaded and written to it.
+            Join();
+            Connect();
+            Sensor.AutoCal.load(Id.PartIdStr);
+            Assert.True(Sensor.AutoCal.CalDataLoaded);
+            // A file found at start-up asks the user whether to keep it; with no prompt registered
+            // the data is kept, but the prompt's Dispatcher.Invoke<T> is missing from Mono's WindowsBase.
+            Sensor.AutoCal.Data.CalDataCheckRequired = false;
+            Sensor.AutoCal.writeCalData();
+            var data = StartRanging();
+            Read(data);
+
+            Assert.InRange(data[0].trueRange_cm, 14.9f, 15.1f);
+        }
+    }
+}
