@@ -123,7 +123,7 @@ namespace EwokEVK
                 this.AddHandler(RefreshEvent, new RoutedEventHandler(ctrlpanel.RefreshHandler));
                 this.AddHandler(RefreshEvent, new RoutedEventHandler(rangestem.RefreshHandler));
 
-                // Don't display status options.
+                // Hide the multi-zone selectors (ROI mode, display mode).
                 ctrlpanel.MultiZone = false;
             }
         }
