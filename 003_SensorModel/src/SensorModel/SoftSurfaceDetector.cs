@@ -28,6 +28,9 @@ namespace SensorModel
         }
 
         private const int cFilterFrames = 5;
+        // Return signal falls with the square of the range, so per-SPAD signal times the range
+        // squared gives a figure that depends on the surface only.
+        private const float cReflectanceScale = 100.0f;
 
         // Rows in ascending range; the band between two rows is interpolated linearly.
         private readonly List<SoftSurfaceLimits> m_limits = new List<SoftSurfaceLimits>()
@@ -61,7 +64,7 @@ namespace SensorModel
                 m_signalPerSpad.Dequeue();
             float meanPerSpad = m_signalPerSpad.Average();
 
-            Reflectance = SensorSystem.GetSensorSystem().rangeSettings().ReflectanceCal.getVal() * meanPerSpad * (range_mm / 100) * (range_mm / 100);
+            Reflectance = cReflectanceScale * meanPerSpad * (range_mm / 100) * (range_mm / 100);
 
             ObjectTooClose = range_mm < m_limits.First().Range;
             ObjectTooFar = range_mm > m_limits.Last().Range;
