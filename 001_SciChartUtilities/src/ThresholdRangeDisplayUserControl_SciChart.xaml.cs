@@ -9,15 +9,14 @@ namespace SciChartUtilities
     /// <summary>
     /// Interaction logic for ThresholdRangeDisplayUserControl_SciChart.xaml: the scrolling range
     /// plot of LiteRangeDisplayUserControl_SciChart plus the upper and lower distance thresholds,
-    /// drawn as two more traces that share the range trace's x values.
+    /// drawn as two more traces that share the range trace's x values. The signal-rate display
+    /// derives from it and plots another value against other thresholds.
     /// </summary>
     public partial class ThresholdRangeDisplayUserControl_SciChart : UserControl
     {
         //-------------------------------------------
         // members
         //-------------------------------------------
-        private const int cRange_cm_Max = 125;
-        private const int cRange_cm_Min = 0;
         private const Single cMmPerCm = 10;
         private const int cFifoCapacity = 100;
 
@@ -28,18 +27,16 @@ namespace SciChartUtilities
         // reference
         SensorModel.SensorSystem                        m_sensorSystem;
         Utilities.DebugLog                              m_debugLog;
-        SensorModel.GeneralSettings                     m_generalSettings;
-        SensorModel.RangeSettings                       m_rangeSettings;
+        protected SensorModel.GeneralSettings           m_generalSettings;
+        protected SensorModel.RangeSettings             m_rangeSettings;
 
         // general
         Boolean                                         m_ranging = false;
-        int                                             m_rangeMax_cm = cRange_cm_Max;
-        int                                             m_rangeMin_cm = cRange_cm_Min;
         /// <summary>
-        /// Thresholds in cm (the settings hold mm), re-read by refreshThresholds.
+        /// Thresholds in the plotted unit, re-read by refreshThresholds.
         /// </summary>
-        Single                                          m_upperThresh_cm;
-        Single                                          m_lowerThresh_cm;
+        Single                                          m_upperThresh;
+        Single                                          m_lowerThresh;
 
         // SciChart: [0] range, [1] upper threshold, [2] lower threshold
         SciChartmsd.XyDataSeries<int, Single>[]         m_rangeThreshPlotData;
@@ -83,7 +80,7 @@ namespace SciChartUtilities
             int displaySampleCount = m_sensorSystem.DisplaySamplesSetting.getVal();
 
             m_rangeThreshPlotData = new SciChartmsd.XyDataSeries<int, Single>[3];
-            m_rangeThreshPlotData[0] = new SciChartmsd.XyDataSeries<int, Single>(displaySampleCount) { SeriesName = "Range(cm)", FifoCapacity = cFifoCapacity };
+            m_rangeThreshPlotData[0] = new SciChartmsd.XyDataSeries<int, Single>(displaySampleCount) { SeriesName = SeriesName, FifoCapacity = cFifoCapacity };
             m_rangeThreshPlotData[1] = new SciChartmsd.XyDataSeries<int, Single>(displaySampleCount) { SeriesName = cUpperThreshTitleStr, FifoCapacity = cFifoCapacity };
             m_rangeThreshPlotData[2] = new SciChartmsd.XyDataSeries<int, Single>(displaySampleCount) { SeriesName = cLowerThreshTitleStr, FifoCapacity = cFifoCapacity };
             RenderableSeries0.DataSeries = m_rangeThreshPlotData[0];
@@ -102,15 +99,9 @@ namespace SciChartUtilities
         {
             try
             {
-                // Readings above 5000 cm are plotted as NaN (a gap), as in the Lite range plot;
-                // the caller's rangeData is left unchanged.
-                Single trueRange_cm = rangeData.trueRange_cm;
-                if (trueRange_cm > 5000.0)
-                    trueRange_cm = Single.NaN;
-
-                m_rangeThreshPlotData[0].Append(dataSampleCount, trueRange_cm);
-                m_rangeThreshPlotData[1].Append(dataSampleCount, m_upperThresh_cm);
-                m_rangeThreshPlotData[2].Append(dataSampleCount, m_lowerThresh_cm);
+                m_rangeThreshPlotData[0].Append(dataSampleCount, plotValue(rangeData));
+                m_rangeThreshPlotData[1].Append(dataSampleCount, m_upperThresh);
+                m_rangeThreshPlotData[2].Append(dataSampleCount, m_lowerThresh);
             }
             catch (Exception exception)
             {
@@ -138,12 +129,37 @@ namespace SciChartUtilities
         /// </summary>
         private void refreshAxes()
         {
-            m_rangeMax_cm = m_generalSettings.RangeDisplayMax.getVal();
-            m_rangeMin_cm = m_generalSettings.RangeDisplayMin.getVal();
+            double min, max;
+            readAxisLimits(out min, out max);
 
-            if (sciChart.YAxis.VisibleRange.Max.CompareTo((double)m_rangeMax_cm) != 0 || sciChart.YAxis.VisibleRange.Min.CompareTo((double)m_rangeMin_cm) != 0)
-                sciChart.YAxis.VisibleRange = new SciChart.Data.Model.DoubleRange(m_rangeMin_cm, m_rangeMax_cm);
+            if (sciChart.YAxis.VisibleRange.Max.CompareTo(max) != 0 || sciChart.YAxis.VisibleRange.Min.CompareTo(min) != 0)
+                sciChart.YAxis.VisibleRange = new SciChart.Data.Model.DoubleRange(min, max);
         }//refreshAxes
+        //-------------------------------------------
+        // what is plotted
+        //-------------------------------------------
+        protected virtual string SeriesName { get { return "Range(cm)"; } }
+        /// <summary>
+        /// Readings above 5000 cm are plotted as NaN (a gap), as in the Lite range plot; the
+        /// caller's rangeData is left unchanged.
+        /// </summary>
+        protected virtual Single plotValue(API.RangeData rangeData)
+        {
+            return (rangeData.trueRange_cm > 5000.0) ? Single.NaN : rangeData.trueRange_cm;
+        }
+        protected virtual void readAxisLimits(out double min, out double max)
+        {
+            min = m_generalSettings.RangeDisplayMin.getVal();
+            max = m_generalSettings.RangeDisplayMax.getVal();
+        }
+        /// <summary>
+        /// The distance thresholds, in cm (the settings hold mm).
+        /// </summary>
+        protected virtual void readThresholds(out Single upper, out Single lower)
+        {
+            upper = m_rangeSettings.DistanceThresholdHigh.getVal() / cMmPerCm;
+            lower = m_rangeSettings.DistanceThresholdLow.getVal() / cMmPerCm;
+        }
         /// <summary>
         /// Capture/display of range data in progress?
         /// </summary>
@@ -160,13 +176,12 @@ namespace SciChartUtilities
             refreshAxes();
         }//refreshDisplay
         /// <summary>
-        /// Re-read the distance thresholds (mm) from the range settings. Points appended from now
-        /// on use the new values.
+        /// Re-read the thresholds from the range settings. Points appended from now on use the new
+        /// values.
         /// </summary>
         public void refreshThresholds()
         {
-            m_upperThresh_cm = m_rangeSettings.DistanceThresholdHigh.getVal() / cMmPerCm;
-            m_lowerThresh_cm = m_rangeSettings.DistanceThresholdLow.getVal() / cMmPerCm;
+            readThresholds(out m_upperThresh, out m_lowerThresh);
         }//refreshThresholds
         /// <summary>
         /// Start of ranging
