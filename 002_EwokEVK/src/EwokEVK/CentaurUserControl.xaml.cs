@@ -97,8 +97,7 @@ namespace EwokEVK
                 m_nextActionMsg[AutoCalibration.OverallCalState.RefSpadCalibrated] = "Perform Cross Talk Calibration, or else load previously saved calibration data from file.";
                 m_nextActionMsg[AutoCalibration.OverallCalState.OffsetCalibrated] = "None Required";
             }
-            // Wires the child cal-data controls and the Run handler; setOnline calls this again,
-            // so handlers are added a second time each time the device comes online.
+            // Wires the child cal-data controls and the Run handler, once.
             initialiseControls();
 
             // Set last so the first binding pass sees every dictionary already filled.
@@ -156,7 +155,6 @@ namespace EwokEVK
             // redraws.
             if (val)
             {
-                initialiseControls();
                 refreshCalData();
                 refreshCalDisplay();
             }

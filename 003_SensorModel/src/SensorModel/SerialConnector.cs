@@ -79,6 +79,8 @@ namespace SensorModel
             m_autoConnectUserInfo[AutoConnectState.Reconnect]            = "Connecting";
             m_autoConnectUserInfo[AutoConnectState.ComPortUnknown]       = "COM Port Unknown.";
             m_autoConnectUserInfo[AutoConnectState.Success]              = "Success.";
+            m_autoConnectUserInfo[AutoConnectState.NucleoSTLinkFail]     = "ST Link Upgrade Required!";
+            m_autoConnectUserInfo[AutoConnectState.Failed]               = "Connection Failed.";
 
             m_sensorSystem = SensorSystem.GetSensorSystem();
 
@@ -678,8 +680,6 @@ namespace SensorModel
         {
             get
             {
-                // Throws KeyNotFoundException for states with no text in the dictionary, such as
-                // NucleoSTLinkFail and Failed.
                 return m_autoConnectUserInfo[m_autoConnectState];
             }
             set {;}
