@@ -16,20 +16,18 @@ namespace SciChartUtilities
 			Level = level;
 		}
 
-		public IntensityValue Parent { get; set; }
-		public int Value { get; set; }
-		public int Level { get; set; }
+		public IntensityValue Parent { get; }
+		public int Value { get; }
+		public int Level { get; }
 
 		public IntensityValue ChildA
 		{
 			get { return m_childA ?? (m_childA = new IntensityValue(this, Value - (128 >> Level), Level + 1)); }
-			set { m_childA = value; }
 		}
 
 		public IntensityValue ChildB
 		{
 			get { return m_childB ?? (m_childB = new IntensityValue(this, Value + (128 >> Level), Level + 1)); }
-			set { m_childB = value; }
 		}
 	}
 }

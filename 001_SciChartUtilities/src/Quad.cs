@@ -30,11 +30,6 @@ namespace SciChartUtilities
 		/// </summary>
 		public void Draw()
 		{
-			if (this.corners == null || this.corners.Length == 0)
-			{
-				return;
-			}
-
 			using (var linesContext = this.BeginLineStrips(2, true))
 			{
 				linesContext.SetVertexColor(this.quadColor);

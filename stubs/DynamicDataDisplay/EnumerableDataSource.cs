@@ -21,17 +21,17 @@ namespace Microsoft.Research.DynamicDataDisplay.DataSources
 
         public EnumerableDataSource(IEnumerable<T> data)
         {
-            this.data = data ?? throw new ArgumentNullException(nameof(data));
+            this.data = data;
         }
 
         public void SetXMapping(Func<T, double> mapping)
         {
-            xMapping = mapping ?? throw new ArgumentNullException(nameof(mapping));
+            xMapping = mapping;
         }
 
         public void SetYMapping(Func<T, double> mapping)
         {
-            yMapping = mapping ?? throw new ArgumentNullException(nameof(mapping));
+            yMapping = mapping;
         }
     }
 }

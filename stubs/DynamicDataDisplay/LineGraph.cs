@@ -2,7 +2,6 @@
 // used by 002_EwokEVK's data-log tab. It draws nothing and holds only the members the
 // project calls.
 
-using System;
 using System.Windows.Media;
 using Microsoft.Research.DynamicDataDisplay.DataSources;
 
@@ -30,13 +29,6 @@ namespace Microsoft.Research.DynamicDataDisplay
         public static LineGraph AddLineGraph(this Plotter2D plotter, IPointDataSource pointSource,
             Color lineColor, double lineThickness, string description)
         {
-            if (plotter == null)
-                throw new ArgumentNullException(nameof(plotter));
-            if (pointSource == null)
-                throw new ArgumentNullException(nameof(pointSource));
-            if (description == null)
-                throw new ArgumentNullException(nameof(description));
-
             LineGraph graph = new LineGraph(description);
             plotter.Children.Add(graph);
             return graph;

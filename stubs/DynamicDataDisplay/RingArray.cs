@@ -2,8 +2,6 @@
 // used by 002_EwokEVK's data-log tab. It draws nothing and holds only the members the
 // project calls.
 
-using System;
-
 namespace Microsoft.Research.DynamicDataDisplay.Common
 {
     /// <summary>
@@ -16,8 +14,6 @@ namespace Microsoft.Research.DynamicDataDisplay.Common
 
         public RingArray(int capacity)
         {
-            if (capacity <= 0)
-                throw new ArgumentOutOfRangeException(nameof(capacity), capacity, "Must be positive.");
             items = new T[capacity];
         }
     }

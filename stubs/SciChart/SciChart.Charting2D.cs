@@ -31,14 +31,13 @@ namespace SciChart.Charting.Model.DataSeries
 
         public XyDataSeries(int capacity)
         {
-            _xValues = new List<TX>(Math.Max(0, capacity));
-            _yValues = new List<TY>(Math.Max(0, capacity));
+            _xValues = new List<TX>(capacity);
+            _yValues = new List<TY>(capacity);
         }
 
         public string SeriesName { get; set; }
         public int? FifoCapacity { get; set; }
         public bool AcceptsUnsortedData { get; set; }
-        public int Count => _xValues.Count;
 
         public void Append(TX x, TY y)
         {

@@ -1,4 +1,3 @@
-using System;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Media;
@@ -28,18 +27,11 @@ namespace GuiUtilities
         }
 
         /// <summary>
-        /// Common error handling. Any exception from showing the box is swallowed, so reporting an
-        /// error never raises a second one.
+        /// Common error handling: the model's error box.
         /// </summary>
         public static void commonErrorMsgBox(string title, string msg)
         {
-            try
-            {
-                MessageBox.Show(msg, title, MessageBoxButton.OK, MessageBoxImage.Error);
-            }
-            catch (Exception)
-            {
-            }
+            Utilities.Utility.commonErrorMsgBox(title, msg);
         }
 
         /// <summary>
