@@ -46,6 +46,7 @@ namespace EwokEVK
             m_sensorSystem.AutoCal.setCalDataUserPromptDelegate(Dispatcher, new KeepCalDataUserPromptDel(keepCalData));
             m_sensorSystem.AutoCal.registerCallBacks(Dispatcher, new DelegateBoolArg(calComplete));
             datalogtab.setDefaultDataPath(Utility.appDataDir("DataLog"));
+            developerMode.IsChecked = m_sensorSystem.generalSettings().DeveloperMode.getVal();
 
             m_deviceDetector.start();
         }
@@ -67,7 +68,25 @@ namespace EwokEVK
 
         public void startRanging()
         {
+            // The tab on show ranges in its own mode, as its loaded handler writes it.
+            RangeSettings rangeSettings = m_sensorSystem.rangeSettings();
+            if (CurrentTab == tabItemMultiObjRanging)
+            {
+                rangeSettings.RangingMode.setVal(VL53L1_SERIAL_COMMS_DLL.RangingMode.Ranging);
+                rangeSettings.OutputMode.setVal(VL53L1_SERIAL_COMMS_DLL.OutputMode.All);
+            }
+            else if (CurrentTab == tabItemMultiZoneRanging)
+            {
+                rangeSettings.RangingMode.setVal(VL53L1_SERIAL_COMMS_DLL.RangingMode.MultiZone);
+                rangeSettings.OutputMode.setVal(VL53L1_SERIAL_COMMS_DLL.OutputMode.Strongest);
+            }
+            else if (CurrentTab == tabItemRanging) rangeSettings.RangingMode.setVal(VL53L1_SERIAL_COMMS_DLL.RangingMode.LiteRanging);
+            else if (CurrentTab == tabItemThreshold) rangeSettings.RangingMode.setVal(VL53L1_SERIAL_COMMS_DLL.RangingMode.Autonomous);
+            else if (CurrentTab == tabItemLowPower) rangeSettings.RangingMode.setVal(VL53L1_SERIAL_COMMS_DLL.RangingMode.LowPowerAutonomous);
+            else if (CurrentTab == tabItemProximity) rangeSettings.RangingMode.setVal(VL53L1_SERIAL_COMMS_DLL.RangingMode.Proximity);
+
             m_sensorSystem.setIdle(false);
+            m_deviceDetector.Ranging = true;
             m_rangeFinder.start();
             ctrlbuttons.Ranging = true;
             if (CurrentTab == tabItemMultiObjRanging) { multiobjtab.Ranging = true; multiobjtab.start(); }
@@ -80,6 +99,7 @@ namespace EwokEVK
         public void stopRanging()
         {
             m_rangeFinder.stop();
+            m_deviceDetector.Ranging = false;
             m_sensorSystem.setIdle(true);
             ctrlbuttons.Ranging = false;
             multiobjtab.Ranging = false;
@@ -150,8 +170,15 @@ namespace EwokEVK
             proxtab.OnlineHandler(this, new BoolEventArgs(ProxThresholdRangingTabUserControl.OnlineEvent, online));
             caltab.OnlineHandler(this, new BoolEventArgs(CalTabUserControl.RefreshEvent, online));
             abouttab.RefreshHandler(this, null);
+            setDeveloperMode(m_sensorSystem.generalSettings().DeveloperMode.getVal());
+        }
 
-            bool developerMode = m_sensorSystem.generalSettings().DeveloperMode.getVal();
+        /// <summary>
+        /// Keeps the developer-mode setting and hands it to every tab.
+        /// </summary>
+        private void setDeveloperMode(bool developerMode)
+        {
+            m_sensorSystem.generalSettings().DeveloperMode.setVal(developerMode);
             multiobjtab.DeveloperModeHandler(this, new BoolEventArgs(MultiObjRangingTabUserControl.RefreshEvent, developerMode));
             multizonetab.DeveloperModeHandler(this, new BoolEventArgs(MultiZoneRangingTabUserControl.RefreshEvent, developerMode));
             thresholdtab.DeveloperModeHandler(this, new BoolEventArgs(ThresholdRangingTabUserControl.RefreshEvent, developerMode));
@@ -205,6 +232,7 @@ namespace EwokEVK
 
         private void closing(object sender, CancelEventArgs e)
         {
+            tryModel(stopRanging);
             if (m_comCookie != -1)
                 m_comRegistration.UnregisterTypeForComClients(m_comCookie);
             m_deviceDetector.stop();
@@ -213,70 +241,96 @@ namespace EwokEVK
             m_sensorSystem.fini();
         }
 
-        private void startCommand_Executed(object sender, ExecutedRoutedEventArgs e) { startRanging(); }
-        private void stopCommand_Executed(object sender, ExecutedRoutedEventArgs e) { stopRanging(); }
+        /// <summary>
+        /// Runs a handler's model calls: an error shows the common error box, as in the tabs.
+        /// </summary>
+        private void tryModel(Action action)
+        {
+            try
+            {
+                action();
+            }
+            catch (Exception ex)
+            {
+                Utility.commonErrorMsgBox(SensorId.DeviceName + " Failure", ex.Message);
+            }
+        }
+
+        private void startCommand_Executed(object sender, ExecutedRoutedEventArgs e) { tryModel(startRanging); }
+        private void stopCommand_Executed(object sender, ExecutedRoutedEventArgs e) { tryModel(stopRanging); }
 
         private void resetCommand_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            stopRanging();
-            m_sensorSystem.reset();
-            multiobjtab.reset();
-            multizonetab.reset();
-            thresholdtab.reset();
-            lowpowertab.reset();
-            proxtab.reset();
-            literange.reset();
-            litesgnrate.reset();
-            m_liteSampleCount = 0;
+            tryModel(() =>
+            {
+                stopRanging();
+                m_sensorSystem.reset();
+                multiobjtab.reset();
+                multizonetab.reset();
+                thresholdtab.reset();
+                lowpowertab.reset();
+                proxtab.reset();
+                literange.reset();
+                litesgnrate.reset();
+                m_liteSampleCount = 0;
+            });
         }
 
         private void hwResetCommand_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            stopRanging();
-            m_sensorSystem.hwReset();
+            tryModel(() =>
+            {
+                stopRanging();
+                m_sensorSystem.hwReset();
+            });
         }
 
         private void dataLogCommand_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            m_sensorSystem.logData(!m_sensorSystem.LogEnabled, m_dataLogFolderPath);
+            tryModel(() => m_sensorSystem.logData(!m_sensorSystem.LogEnabled, m_dataLogFolderPath));
         }
 
         private void ctrlButtons_Reset(object sender, RoutedEventArgs e)
         {
-            stopRanging();
+            tryModel(stopRanging);
         }
 
         private void ctrlButtons_UserInput(object sender, RoutedEventArgs e)
         {
             if (((StringEventArgs)e).Msg == "sensorselection")
-                m_sensorSystem.setActiveSensor();
+                tryModel(m_sensorSystem.setActiveSensor);
         }
 
         private void resizeDataDisplay(object sender, RoutedEventArgs e)
         {
-            m_rangeFinder.updateRangeData();
+            tryModel(m_rangeFinder.updateRangeData);
         }
 
         private void calTab_ModeSelect(object sender, RoutedEventArgs e)
         {
             // Calibration needs the device idle.
             if (((ModeEventArgs)e).OperationalMode == Mode.Calibrate)
-                stopRanging();
+                tryModel(stopRanging);
         }
 
         private void dataLog_Select(object sender, RoutedEventArgs e)
         {
-            m_sensorSystem.logData(((BoolEventArgs)e).Enabled, m_dataLogFolderPath);
+            tryModel(() => m_sensorSystem.logData(((BoolEventArgs)e).Enabled, m_dataLogFolderPath));
         }
 
         private void i2cLog_Select(object sender, RoutedEventArgs e)
         {
-            m_sensorSystem.logI2cData(((BoolEventArgs)e).Enabled);
+            tryModel(() => m_sensorSystem.logI2cData(((BoolEventArgs)e).Enabled));
         }
 
         private void flashFw(object sender, RoutedEventArgs e)
         {
-            m_serialConnector.flashFw();
+            tryModel(m_serialConnector.flashAutonomousFw);
+        }
+
+        private void developerMode_Click(object sender, RoutedEventArgs e)
+        {
+            tryModel(() => setDeveloperMode(developerMode.IsChecked == true));
         }
         #endregion window events
     }
