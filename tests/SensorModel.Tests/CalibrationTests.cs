@@ -2,7 +2,9 @@ using System;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.Serialization;
+using API;
 using Xunit;
+using static API.VL53L1_SERIAL_COMMS_DLL;
 
 namespace SensorModel.Tests
 {
@@ -15,11 +17,7 @@ namespace SensorModel.Tests
             TargetMm = 162;   // what the sensor measures of a target placed at the calibration height
             Set(Settings.OffsetCalHeight, 150);
             Environment.SetEnvironmentVariable("VL53L1_SIM_XTALK_KCPS", "12.5");
-            var autoCal = Sensor.AutoCal;
-            // AutoCalibration only checks that the SensorSystem singleton exists; that can't be built
-            // under Mono (PresentationCore), so it gets one whose constructor has not run.
-            typeof(AutoCalibration).GetField("m_sensorSystem", BindingFlags.NonPublic | BindingFlags.Instance)
-                .SetValue(autoCal, FormatterServices.GetUninitializedObject(typeof(SensorSystem)));
+            var autoCal = ReadyAutoCal();
 
             autoCal.performRefSpadAutoCal();
             autoCal.performXTalkAutoCal();
@@ -46,6 +44,37 @@ namespace SensorModel.Tests
             Read(data);
 
             Assert.InRange(data[0].trueRange_cm, 14.9f, 15.1f);
+        }
+
+        [Fact]
+        public void SavingKeepsTheCalibrationJustMadeAndEachModesFileHoldsItsOwnOffset()
+        {
+            Connect();   // Proximity, the default mode
+            var autoCal = ReadyAutoCal();
+            TargetMm = 162;
+            Set(Settings.OffsetCalHeight, 150);
+            autoCal.performOffsetAutoCal();   // saved to the Proximity file
+            Settings.RangingMode.setVal(RangingMode.Ranging);   // no Ranging file yet: nothing to prompt about
+            TargetMm = 220;
+            Set(Settings.OffsetCalHeight, 200);
+            autoCal.performOffsetAutoCal();   // saved to the Ranging file
+            autoCal.save(Id.PartIdStr);   // the calibration tab's Save button
+            var file = new CalibrationData();
+            file.load(RangingMode.Proximity, Settings.VL53L1Device.getVal(), false);
+            Assert.Equal(-12, file.InnerOffset);
+            file.load(RangingMode.Ranging, Settings.VL53L1Device.getVal(), false);
+            Assert.Equal(-20, file.InnerOffset);
+        }
+
+        /// <summary>
+        /// AutoCalibration only checks that the SensorSystem singleton exists; that can't be built
+        /// under Mono (PresentationCore), so it gets one whose constructor has not run.
+        /// </summary>
+        AutoCalibration ReadyAutoCal()
+        {
+            typeof(AutoCalibration).GetField("m_sensorSystem", BindingFlags.NonPublic | BindingFlags.Instance)
+                .SetValue(Sensor.AutoCal, FormatterServices.GetUninitializedObject(typeof(SensorSystem)));
+            return Sensor.AutoCal;
         }
     }
 }

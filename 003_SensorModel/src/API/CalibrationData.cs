@@ -420,10 +420,6 @@ namespace API
                     BackupAndDeleteFile(calLogFile.FilePath);
                 }
             }
-
-            // Check again
-            checkExistingCalFiles();
-            loadFileInfo();
         }
         //*************************************
         public void reset()

@@ -1273,8 +1273,8 @@ namespace SensorModel
                 getRoi());
             }
             // File info is refreshed after the write so that later prompts and checks see the file
-            // just saved.
-            m_calData.loadFileInfo();
+            // just saved; the calibration just made stays in m_calData.
+            updateCalFileInfo();
         }
 
         /// <summary>
@@ -1311,6 +1311,7 @@ namespace SensorModel
         public void deleteMarkedFiles()
         {
             m_calData.deleteMarkedFiles();
+            updateCalFileInfo();
         }
     }
 }
