@@ -74,6 +74,15 @@ namespace SensorModel.Tests
             return Enumerable.Range(0, Settings.TotalObjects).Select(_ => new RangeData()).ToList();
         }
 
+        /// <summary>Multi-zone ranging over a preset's ROIs, the nearest object of each.</summary>
+        protected List<RangeData> StartMultiZone(RoiMode roiMode)
+        {
+            Settings.RangingMode.setVal(RangingMode.MultiZone);
+            Settings.OutputMode.setVal(OutputMode.Nearest);
+            Settings.RoiMode.setVal(roiMode);
+            return StartRanging();
+        }
+
         /// <summary>Reads frames as RangeFinder's thread does; returns whether the last was new.</summary>
         protected bool Read(List<RangeData> data, int frames = 1)
         {
@@ -147,11 +156,8 @@ namespace SensorModel.Tests
         public void MultiZoneFillsOneEntryPerRoi()
         {
             Connect();
-            Settings.RangingMode.setVal(RangingMode.MultiZone);
-            Settings.OutputMode.setVal(OutputMode.Nearest);
-            Settings.RoiMode.setVal(RoiMode.Roi3x3);
             TargetMm = 600;
-            var data = StartRanging();
+            var data = StartMultiZone(RoiMode.Roi3x3);
 
             Read(data, 9);   // one ROI per frame
 

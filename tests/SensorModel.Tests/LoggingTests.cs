@@ -2,7 +2,9 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using CsvDisplay;
 using Xunit;
+using static API.VL53L1_SERIAL_COMMS_DLL;
 
 namespace SensorModel.Tests
 {
@@ -25,6 +27,30 @@ namespace SensorModel.Tests
             Assert.Equal(1 + 3, lines.Length);
             Assert.All(lines.Skip(1), row =>
                 Assert.InRange(float.Parse(row.Split(',')[column], CultureInfo.InvariantCulture), 47.8f, 48.2f));
+        }
+
+        [Fact]
+        public void AMultiZoneLogOpensInTheLogPlotWithARowPerFrameAndAColumnPerZoneField()
+        {
+            Connect();
+            string folder = Path.Combine(TempDir, "logs");
+            TargetMm = 600;
+            var data = StartMultiZone(RoiMode.Roi3x3);
+
+            Sensor.logData(true, folder);
+            Read(data, 9);   // one ROI per frame, a row per frame
+            Sensor.logData(false);
+
+            // As the data-log tab's plot reads it.
+            var csv = new CsvFile(Directory.GetFiles(Path.Combine(folder, "DataLog"), "RangeData_*.csv").Single());
+            csv.loadFile();
+            Assert.Equal(5 + 9 * (4 + 8), csv.getLabels().Count);   // frame fields, then per zone its ROI and 8 fields
+            Assert.All(Enumerable.Range(0, 9), roi =>
+            {
+                var ranges = csv.getData("obj1TrueRange_cm_" + roi).Values;
+                Assert.Equal(9, ranges.Count);
+                Assert.InRange((float)ranges.Last().Value, 59.8f, 60.2f);
+            });
         }
     }
 }

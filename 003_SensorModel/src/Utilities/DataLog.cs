@@ -182,7 +182,7 @@ namespace Utilities
                                             false,
                                             newLine,
                                             "",
-                                            string.Format( "_{0}", arrayIndex++ )
+                                            string.Format( "_{0}", arrayIndex )
                                         };
                                         // Nested calls raise the level so only the outermost call
                                         // ends the CSV line.
