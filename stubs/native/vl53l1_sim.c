@@ -5,6 +5,8 @@
  *   VL53L1_SIM_XTALK_KCPS   cover-glass crosstalk it sees, in kcps (default 0)
  *   VL53L1_SIM_NO_SENSOR=1  no sensor on the board: VL53L1_init returns -2
  * VL53L1_init boots the sensor: everything kept goes back to its power-on state.
+ * The I2C log is the driver's, so a boot leaves it be: from VL53L1_enableTrace to
+ * VL53L1_disableTrace each entry point called appends a line with its name to the file given.
  * Only the entry points the program calls are here; all cdecl, layouts as marshalled by
  * 003_SensorModel/src/API/VL53L1_SERIAL_COMMS_DLL.cs.  Built by SensorModel.Tests.csproj. */
 #include <stddef.h>
@@ -100,38 +102,55 @@ static int thresholdMet(const Meas *m)
     switch (s.thr.thresholdDetectionMode) { case 1: return d; case 2: return r; case 3: case 4: return d && r; default: return 1; }
 }
 
-int VL53L1_init_serial_comms(const char *port, uint32_t baud) { (void)port; (void)baud; return 0; }
-int VL53L1_fini_serial_comms(void) { s.ranging = 0; return 0; }
-int VL53L1_enableDebug(const char *file) { (void)file; return 0; }
-int VL53L1_disableDebug(void) { return 0; }
-int VL53L1_enableBlueTooth(uint32_t enable) { (void)enable; return 0; }
-int VL53L1_enableSimulation(const char *file) { (void)file; return 0; }
-int VL53L1_disableSimulation(void) { return 0; }
-int VL53L1_testBegin(const char *file) { (void)file; return 0; }
-int VL53L1_insertTestMsg(const char *msg) { (void)msg; return 0; }
-int VL53L1_testEnd(void) { return 0; }
+/* The I2C log; the program gives a Windows path. */
+static FILE *trace;
+#define TRACE (trace ? (void)fprintf(trace, "%s\n", __func__) : (void)0)
+int VL53L1_disableTrace(void) { if (trace) fclose(trace); trace = NULL; return 0; }
+int VL53L1_enableTrace(const char *file)
+{
+    char path[1024];
+    snprintf(path, sizeof path, "%s", file);
+    for (char *c = path; *c; c++) if (*c == '\\') *c = '/';
+    VL53L1_disableTrace();
+    trace = fopen(path, "a");
+    return trace ? 0 : -1;
+}
+
+int VL53L1_init_serial_comms(const char *port, uint32_t baud) { TRACE; (void)port; (void)baud; return 0; }
+int VL53L1_fini_serial_comms(void) { TRACE; s.ranging = 0; return 0; }
+int VL53L1_enableDebug(const char *file) { TRACE; (void)file; return 0; }
+int VL53L1_disableDebug(void) { TRACE; return 0; }
+int VL53L1_enableBlueTooth(uint32_t enable) { TRACE; (void)enable; return 0; }
+int VL53L1_enableSimulation(const char *file) { TRACE; (void)file; return 0; }
+int VL53L1_disableSimulation(void) { TRACE; return 0; }
+int VL53L1_testBegin(const char *file) { TRACE; (void)file; return 0; }
+int VL53L1_insertTestMsg(const char *msg) { TRACE; (void)msg; return 0; }
+int VL53L1_testEnd(void) { TRACE; return 0; }
 
 int VL53L1_init(char *rx, uint32_t size, uint32_t *bytesRead)
 {
+    TRACE;
     int absent = env("VL53L1_SIM_NO_SENSOR", 0.0f) != 0.0f;
     s = powerOn;
     int n = snprintf(rx, size, absent ? "VL53L1 boot: no sensor on I2C bus" : "VL53L1 boot: sensor %u ready", s.sensor);
     *bytesRead = n < 0 ? 0 : (uint32_t)n;
     return absent ? -2 : 0;
 }
-int VL53L1_getVersionStr(char *buf, uint32_t size) { snprintf(buf, size, "VL53L1 simulated sensor, API 6.0.1.2112"); return 0; }
+int VL53L1_getVersionStr(char *buf, uint32_t size) { TRACE; snprintf(buf, size, "VL53L1 simulated sensor, API 6.0.1.2112"); return 0; }
 int VL53L1_getDeviceInfo(DevInfo *d)
 {
+    TRACE;
     DevInfo info = { 0xEA, 0xCC10, 0xAA, 0x10, (uint8_t)(0x30 + s.sensor), (uint8_t)(0x10 * s.sensor + 5), 0x2B };
     *d = info;
     return 0;
 }
 
-int VL53L1_startRanging(void) { s.ranging = 1; s.uid = 0; s.zone = 0; return 0; }
-int VL53L1_stopRanging(void) { s.ranging = 0; return 0; }
-int VL53L1_startBarRanging(void) { s.bar = 1; return 0; }
+int VL53L1_startRanging(void) { TRACE; s.ranging = 1; s.uid = 0; s.zone = 0; return 0; }
+int VL53L1_stopRanging(void) { TRACE; s.ranging = 0; return 0; }
+int VL53L1_startBarRanging(void) { TRACE; s.bar = 1; return 0; }
 int VL53L1_readBarMeasurement(BarData *d, uint32_t *charsRead)
 {
+    TRACE;
     float cm = target_mm() / 10.0f;
     BarData b = { cm, s.bar && target_mm() < s.proxLow, cm, 1.0f, cm, 1.0f, cm, 1.0f };
     *d = b; *charsRead = sizeof b;
@@ -142,6 +161,7 @@ int VL53L1_readBarMeasurement(BarData *d, uint32_t *charsRead)
  * in multi-zone mode each frame carries the next ROI of the set. */
 int VL53L1_readMeasurement(Meas *d, uint32_t *charsRead, uint32_t *calSuccess)
 {
+    TRACE;
     Meas none = { .uid = 4095, .rangeStatus = 255 };
     for (int i = 0; i < 4; i++) d[i] = none;
     *calSuccess = 1;
@@ -159,11 +179,12 @@ int VL53L1_readMeasurement(Meas *d, uint32_t *charsRead, uint32_t *calSuccess)
     return 0;
 }
 
-int VL53L1_setROI(const Roi *roi, uint32_t id) { if (id >= MAX_ROI) return -4; s.roi[id] = *roi; return 0; }
-int VL53L1_setRoiCount(uint32_t n) { if (n < 1 || n > MAX_ROI) return -4; s.roiCount = n; return 0; }
+int VL53L1_setROI(const Roi *roi, uint32_t id) { TRACE; if (id >= MAX_ROI) return -4; s.roi[id] = *roi; return 0; }
+int VL53L1_setRoiCount(uint32_t n) { TRACE; if (n < 1 || n > MAX_ROI) return -4; s.roiCount = n; return 0; }
 /* Presets 2x2, 3x3, 4x4, 10x10: an n x n grid over the 16 x 16 SPAD array. */
 int VL53L1_setRoiPreset(uint32_t preset)
 {
+    TRACE;
     static const uint32_t side[] = { 2, 3, 4, 10 };
     if (preset > 3) return -4;
     uint32_t n = side[preset], w = 16 / n;
@@ -175,25 +196,26 @@ int VL53L1_setRoiPreset(uint32_t preset)
     s.roiCount = n * n;
     return 0;
 }
-int VL53L1_setActiveSensor(uint32_t v) { if (v > 2) return -4; s.sensor = v; return 0; }
-int VL53L1_setTimingBudget(uint32_t ms) { s.budget = ms; return 0; }
-int VL53L1_setInterMeasPeriod(uint32_t ms) { s.period = ms; return 0; }
-int VL53L1_setRangingMode(int32_t mode) { if (mode < 1 || mode > 6) return -4; s.mode = mode; return 0; }
-int VL53L1_setOutputMode(int32_t m) { s.output = m; return 0; }
-int VL53L1_setDistanceMode(int32_t m) { if (m < 1 || m > 3) return -4; s.distMode = m; return 0; }
-int VL53L1_setOffsetCorrectionMode(int32_t m) { s.offsetCorr = m; return 0; }
-int VL53L1_setOffsetCalibrationMode(int32_t m) { s.offsetCalMode = m; return 0; }
-int VL53L1_enableSmudgeCorrection(int32_t e) { s.smudge = e; return 0; }
-int VL53L1_setThresholdParams(const Thresholds *p) { s.thr = *p; return 0; }
-int VL53L1_setProxThresholdParams(uint32_t lowMm, uint32_t highMm) { s.proxLow = lowMm; s.proxHigh = highMm; return 0; }
-int VL53L1_setSigmaLimit(uint32_t mm) { s.sigmaLimit = mm; return 0; }
-int VL53L1_setSignalLimit(float kcps) { s.signalLimit_kcps = kcps; return 0; }
-int VL53L1_enableSigmaCheck(void) { s.sigmaCheck = 1; return 0; }
-int VL53L1_disableSigmaCheck(void) { s.sigmaCheck = 0; return 0; }
-int VL53L1_enableSignalCheck(void) { s.signalCheck = 1; return 0; }
-int VL53L1_disableSignalCheck(void) { s.signalCheck = 0; return 0; }
+int VL53L1_setActiveSensor(uint32_t v) { TRACE; if (v > 2) return -4; s.sensor = v; return 0; }
+int VL53L1_setTimingBudget(uint32_t ms) { TRACE; s.budget = ms; return 0; }
+int VL53L1_setInterMeasPeriod(uint32_t ms) { TRACE; s.period = ms; return 0; }
+int VL53L1_setRangingMode(int32_t mode) { TRACE; if (mode < 1 || mode > 6) return -4; s.mode = mode; return 0; }
+int VL53L1_setOutputMode(int32_t m) { TRACE; s.output = m; return 0; }
+int VL53L1_setDistanceMode(int32_t m) { TRACE; if (m < 1 || m > 3) return -4; s.distMode = m; return 0; }
+int VL53L1_setOffsetCorrectionMode(int32_t m) { TRACE; s.offsetCorr = m; return 0; }
+int VL53L1_setOffsetCalibrationMode(int32_t m) { TRACE; s.offsetCalMode = m; return 0; }
+int VL53L1_enableSmudgeCorrection(int32_t e) { TRACE; s.smudge = e; return 0; }
+int VL53L1_setThresholdParams(const Thresholds *p) { TRACE; s.thr = *p; return 0; }
+int VL53L1_setProxThresholdParams(uint32_t lowMm, uint32_t highMm) { TRACE; s.proxLow = lowMm; s.proxHigh = highMm; return 0; }
+int VL53L1_setSigmaLimit(uint32_t mm) { TRACE; s.sigmaLimit = mm; return 0; }
+int VL53L1_setSignalLimit(float kcps) { TRACE; s.signalLimit_kcps = kcps; return 0; }
+int VL53L1_enableSigmaCheck(void) { TRACE; s.sigmaCheck = 1; return 0; }
+int VL53L1_disableSigmaCheck(void) { TRACE; s.sigmaCheck = 0; return 0; }
+int VL53L1_enableSignalCheck(void) { TRACE; s.signalCheck = 1; return 0; }
+int VL53L1_disableSignalCheck(void) { TRACE; s.signalCheck = 0; return 0; }
 int VL53L1_getSettings(Settings *p)
 {
+    TRACE;
     Settings v = { s.budget, (uint32_t)s.mode, s.roiCount, s.roi[0].left, s.roi[0].top, s.roi[0].right, s.roi[0].bottom };
     *p = v;
     return 0;
@@ -201,12 +223,14 @@ int VL53L1_getSettings(Settings *p)
 
 int VL53L1_setTuningParam(int32_t key, int32_t value)
 {
+    TRACE;
     if (key < 0x8000 || key >= 0x8000 + N_TUNING) return -4;
     s.tuning[key - 0x8000] = value;
     return 0;
 }
 int VL53L1_getTuningParams(Tuning *a, uint32_t count)
 {
+    TRACE;
     for (uint32_t i = 0; i < count && i < N_TUNING; i++) { a[i].paramKey = 0x8000 + (int32_t)i; a[i].value = s.tuning[i]; }
     return 0;
 }
@@ -216,6 +240,7 @@ int VL53L1_getTuningParams(Tuning *a, uint32_t count)
  * makes the measured distance read as the calibration height. */
 int VL53L1_performRefSpadCal(int32_t *status)
 {
+    TRACE;
     static const uint8_t enables[6] = { 0xFF, 0x0F, 0, 0, 0, 0 };
     memcpy(s.cal.refSpadEnables, enables, 6);
     s.cal.numberOfRefSpads = 12; s.cal.refSpadLocation = 2;
@@ -224,23 +249,26 @@ int VL53L1_performRefSpadCal(int32_t *status)
 }
 int VL53L1_performXTalkCalX(uint32_t height_mm, int32_t *status)
 {
+    TRACE;
     s.cal.xtalkPlaneOffset_kcps = env("VL53L1_SIM_XTALK_KCPS", 0.0f);
     s.cal.xtalkXPlaneGradient_kcps = s.cal.xtalkYPlaneGradient_kcps = 0.0f;
     s.cal.refDistance_mm = (float)height_mm;
     *status = 0;
     return 0;
 }
-int VL53L1_performXTalkCal(int32_t *status) { return VL53L1_performXTalkCalX((uint32_t)target_mm(), status); }
+int VL53L1_performXTalkCal(int32_t *status) { TRACE; return VL53L1_performXTalkCalX((uint32_t)target_mm(), status); }
 int VL53L1_performOffsetCal(uint32_t height_mm, uint32_t reflectance, int32_t *status)
 {
+    TRACE;
     s.cal.innerOffset = s.cal.outerOffset = (int32_t)height_mm - (int32_t)(target_mm() + 0.5f);
     s.cal.refDistance_mm = (float)height_mm; s.cal.refReflectancePercent = (float)reflectance;
     *status = 0;
     return 0;
 }
-int VL53L1_performOffsetCalX(uint32_t height_mm, int32_t *status) { return VL53L1_performOffsetCal(height_mm, 17, status); }
+int VL53L1_performOffsetCalX(uint32_t height_mm, int32_t *status) { TRACE; return VL53L1_performOffsetCal(height_mm, 17, status); }
 int VL53L1_performMZOffsetCal(uint32_t height_mm, uint32_t reflectance, uint32_t roiCount, int32_t *status)
 {
+    TRACE;
     if (roiCount > MAX_ROI) return -4;
     for (uint32_t i = 0; i < roiCount; i++) {
         ZoneCal z = { i, (float)spads(&s.roi[i]), 0.0f, target_mm(), 16, 0, (float)height_mm - target_mm(), 1.0f };
@@ -253,12 +281,14 @@ int VL53L1_performMZOffsetCal(uint32_t height_mm, uint32_t reflectance, uint32_t
 }
 int VL53L1_getMZOffsetCalData(MzParams *p, ZoneCal *z, uint32_t n)
 {
+    TRACE;
     *p = s.mz;
     for (uint32_t i = 0; i < n && i < s.mz.activeZones; i++) z[i] = s.zoneCal[i];
     return 0;
 }
 int VL53L1_setMZOffsetCalData(const MzParams *p, const ZoneCal *z, uint32_t n)
 {
+    TRACE;
     s.mz = *p;
     for (uint32_t i = 0; i < n && i < MAX_ROI && i < p->activeZones; i++) s.zoneCal[i] = z[i];
     return 0;
@@ -267,18 +297,21 @@ int VL53L1_setMZOffsetCalData(const MzParams *p, const ZoneCal *z, uint32_t n)
 /* Getters hand back the kept calibration; setters keep the caller's. */
 int VL53L1_getRefSpadEnables(CalData *c)
 {
+    TRACE;
     memcpy(c->refSpadEnables, s.cal.refSpadEnables, 6);
     c->numberOfRefSpads = s.cal.numberOfRefSpads; c->refSpadLocation = s.cal.refSpadLocation;
     return 0;
 }
 int VL53L1_setRefSpadEnables(const CalData *c)
 {
+    TRACE;
     memcpy(s.cal.refSpadEnables, c->refSpadEnables, 6);
     s.cal.numberOfRefSpads = c->numberOfRefSpads; s.cal.refSpadLocation = c->refSpadLocation;
     return 0;
 }
 int VL53L1_getRetSpadEnables(CalData *c)
 {
+    TRACE;
     memset(c->retSpadEnables, 0, 32);
     for (uint32_t i = 0; i < spads(&s.roi[0]) && i < 256; i++) c->retSpadEnables[i / 8] |= (uint8_t)(1u << (i % 8));
     return 0;
@@ -288,9 +321,9 @@ int VL53L1_getRetSpadEnables(CalData *c)
     d->refDistance_mm = c->refDistance_mm, d->refReflectancePercent = c->refReflectancePercent, \
     d->coverglassTransmission = c->coverglassTransmission, d->histoGainFactor = c->histoGainFactor, \
     d->stdRangingGainFactor = c->stdRangingGainFactor)
-int VL53L1_getOffsetCalData(CalData *c) { CalData *k = &s.cal; COPY_OFFSET(c, k); return 0; }
-int VL53L1_setOffsetCalData(const CalData *c) { CalData *k = &s.cal; COPY_OFFSET(k, c); return 0; }
-int VL53L1_getDmaxCalData(CalData *c) { c->refDistance_mm = s.cal.refDistance_mm; c->refReflectancePercent = s.cal.refReflectancePercent; return 0; }
+int VL53L1_getOffsetCalData(CalData *c) { TRACE; CalData *k = &s.cal; COPY_OFFSET(c, k); return 0; }
+int VL53L1_setOffsetCalData(const CalData *c) { TRACE; CalData *k = &s.cal; COPY_OFFSET(k, c); return 0; }
+int VL53L1_getDmaxCalData(CalData *c) { TRACE; c->refDistance_mm = s.cal.refDistance_mm; c->refReflectancePercent = s.cal.refReflectancePercent; return 0; }
 #define XTALK_FIRST offsetof(CalData, xtalkPlaneOffset_kcps)
-int VL53L1_getXTalkCalData(CalData *c) { memcpy((char *)c + XTALK_FIRST, (char *)&s.cal + XTALK_FIRST, sizeof(CalData) - XTALK_FIRST); return 0; }
-int VL53L1_setXTalkCalData(const CalData *c) { memcpy((char *)&s.cal + XTALK_FIRST, (const char *)c + XTALK_FIRST, sizeof(CalData) - XTALK_FIRST); return 0; }
+int VL53L1_getXTalkCalData(CalData *c) { TRACE; memcpy((char *)c + XTALK_FIRST, (char *)&s.cal + XTALK_FIRST, sizeof(CalData) - XTALK_FIRST); return 0; }
+int VL53L1_setXTalkCalData(const CalData *c) { TRACE; memcpy((char *)&s.cal + XTALK_FIRST, (const char *)c + XTALK_FIRST, sizeof(CalData) - XTALK_FIRST); return 0; }

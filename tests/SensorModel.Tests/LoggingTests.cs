@@ -3,6 +3,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using CsvDisplay;
+using Utilities;
 using Xunit;
 using static API.VL53L1_SERIAL_COMMS_DLL;
 
@@ -51,6 +52,23 @@ namespace SensorModel.Tests
                 Assert.Equal(9, ranges.Count);
                 Assert.InRange((float)ranges.Last().Value, 59.8f, 60.2f);
             });
+        }
+
+        [Fact]
+        public void TheI2cLogTracesTheSensorCallsWhileEnabled()
+        {
+            Connect();
+            var data = StartRanging();
+
+            Sensor.logI2cData(true);   // the data-log tab's I2C box
+            Read(data, 3);
+            Sensor.logI2cData(false);
+            string trace = Directory.GetFiles(Utility.appDataDir(SensorId.DeviceName) + @"\I2C", "I2c_Log_*.txt").Single();
+            var lines = File.ReadAllLines(trace);
+            Read(data, 3);
+
+            Assert.Contains("VL53L1_readMeasurement", lines);
+            Assert.Equal(lines.Length, File.ReadAllLines(trace).Length);
         }
     }
 }

@@ -1158,6 +1158,14 @@ namespace API
             try
             {
                 StringBuilder tracingFile = new StringBuilder(filename, cDfltStrLen);
+                if (enable)
+                {
+                    m_vl53l1_SerialComms.enableTrace(tracingFile.ToString());
+                }
+                else
+                {
+                    m_vl53l1_SerialComms.disableTrace();
+                }
             }
             catch (Exception e1)
             {
