@@ -28,6 +28,7 @@ typedef struct { uint32_t roiCount, activeZones, distance; float reflectance; ui
     float phaseCalResRefPhase; uint32_t presetMode; float zeroDistPhase; uint32_t calZonePreset; } MzParams;
 typedef struct { int32_t paramKey, value; } Tuning;
 typedef struct { uint32_t timingBudget_ms, mode, roiCount, roileft, roitop, roiright, roibottom; } Settings;
+typedef struct { uint8_t major, minor; uint16_t sub; uint32_t build; } Version;
 typedef struct { uint8_t modelId; uint16_t moduleId; uint8_t moduleType, revisionId, wafer, xVal, yVal; } DevInfo;
 typedef struct { uint8_t refSpadEnables[6], retSpadEnables[32]; int32_t numberOfRefSpads, refSpadLocation,
     innerOffset, outerOffset; float refPeakSignalCountRate_mcps, refActualEffectiveSpads, refDistance_mm,
@@ -41,7 +42,7 @@ typedef struct { float proximityRange_cm; uint32_t userPresent; float range0_cm,
 typedef struct { uint8_t thresholdDetectionMode, thresholdDistanceMode, thresholdRateMode, thresholdIntrNoTarget;
     uint32_t distLow_mm, distHigh_mm, rateLow_16_16, rateHigh_16_16; } Thresholds;
 _Static_assert(sizeof(Meas) == 72 && sizeof(Roi) == 16 && sizeof(ZoneCal) == 32 && sizeof(MzParams) == 40, "layout");
-_Static_assert(sizeof(Settings) == 28 && sizeof(DevInfo) == 10 && offsetof(DevInfo, moduleType) == 4, "layout");
+_Static_assert(sizeof(Settings) == 28 && sizeof(Version) == 8 && sizeof(DevInfo) == 10 && offsetof(DevInfo, moduleType) == 4, "layout");
 _Static_assert(sizeof(CalData) == 188 && offsetof(CalData, numberOfRefSpads) == 40
                && offsetof(CalData, xTalkShapeBinData) == 116 && sizeof(Thresholds) == 20 && sizeof(BarData) == 32, "layout");
 
@@ -136,7 +137,14 @@ int VL53L1_init(char *rx, uint32_t size, uint32_t *bytesRead)
     *bytesRead = n < 0 ? 0 : (uint32_t)n;
     return absent ? -2 : 0;
 }
-int VL53L1_getVersionStr(char *buf, uint32_t size) { TRACE; snprintf(buf, size, "VL53L1 simulated sensor, API 6.0.1.2112"); return 0; }
+static const Version version = { 6, 0, 1, 2112 };
+int VL53L1_getVersion(Version *v) { TRACE; *v = version; return 0; }
+int VL53L1_getVersionStr(char *buf, uint32_t size)
+{
+    TRACE;
+    snprintf(buf, size, "VL53L1 simulated sensor, API %u.%u.%u.%u", version.major, version.minor, version.sub, version.build);
+    return 0;
+}
 int VL53L1_getDeviceInfo(DevInfo *d)
 {
     TRACE;

@@ -122,6 +122,9 @@ namespace SensorModel.Tests
             Assert.Contains("ready", Api.CommsInitMsg);
             Assert.Equal("VL53L1 simulated sensor, API 6.0.1.2112", Id.ApiVersionStr);
             Assert.Equal("31:15:2B", Id.PartIdStr);   // wafer, x, y of the simulated centre sensor
+            Assert.Equal("AA", Id.DeviceTypeStr);     // its module type and revision
+            Assert.Equal("10", Id.DeviceRevStr);
+            Assert.Equal("6.0.1.2112", Id.FwVersionStr);
         }
 
         [Fact]

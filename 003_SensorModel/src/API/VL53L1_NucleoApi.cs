@@ -1091,6 +1091,12 @@ namespace API
             m_debugLog.writeLine(Utility.methodName());
             try
             {
+                lock (m_locker)
+                {
+                    VL53L1_SERIAL_COMMS_DLL.VL53L1_VersionInfo version = new VL53L1_SERIAL_COMMS_DLL.VL53L1_VersionInfo();
+                    m_vl53l1_SerialComms.ReadVersion(ref version);
+                    verStr = string.Format("{0}.{1}.{2}.{3}", version.major, version.minor, version.sub, version.build);
+                }
             }
             catch (Exception e1)
             {

@@ -188,6 +188,8 @@ namespace SensorModel
                 m_apiVersionStr = m_vl53l1Api.versionInfo();
                 m_fwVersionStr = m_vl53l1Api.fwVersionInfo();
                 m_vl53l1Api.deviceId(ref m_deviceInfo);
+                m_deviceTypeStr = string.Format("{0:X2}", m_deviceInfo.moduleType);
+                m_deviceRevStr = string.Format("{0:X2}", m_deviceInfo.revisionId);
 
                 // Only one cut exists, so the cut is set unconditionally rather than read from the
                 // device.
