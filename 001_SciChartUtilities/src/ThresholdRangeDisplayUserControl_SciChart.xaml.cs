@@ -8,7 +8,8 @@ namespace SciChartUtilities
 {
     /// <summary>
     /// Interaction logic for ThresholdRangeDisplayUserControl_SciChart.xaml: the scrolling range
-    /// plot of LiteRangeDisplayUserControl_SciChart plus the upper and lower distance thresholds,
+    /// plot of LiteRangeDisplayUserControl_SciChart plus the upper and lower distance thresholds (in
+    /// Proximity mode the proximity threshold and hysteresis),
     /// drawn as two more traces that share the range trace's x values. The signal-rate display
     /// derives from it and plots another value against other thresholds.
     /// </summary>
@@ -150,15 +151,28 @@ namespace SciChartUtilities
         protected virtual void readAxisLimits(out double min, out double max)
         {
             min = m_generalSettings.RangeDisplayMin.getVal();
-            max = m_generalSettings.RangeDisplayMax.getVal();
+            max = ProximityMode ? m_generalSettings.RangeDisplayProxMax.getVal() : m_generalSettings.RangeDisplayMax.getVal();
         }
         /// <summary>
-        /// The distance thresholds, in cm (the settings hold mm).
+        /// The distance thresholds, in cm (the settings hold mm): in Proximity mode the proximity
+        /// threshold plus its hysteresis and the threshold itself, else the autonomous ones.
         /// </summary>
         protected virtual void readThresholds(out Single upper, out Single lower)
         {
-            upper = m_rangeSettings.DistanceThresholdHigh.getVal() / cMmPerCm;
-            lower = m_rangeSettings.DistanceThresholdLow.getVal() / cMmPerCm;
+            if (ProximityMode)
+            {
+                upper = (m_rangeSettings.ProxThreshMm.getVal() + m_rangeSettings.ProxThreshMmHysteresis.getVal()) / cMmPerCm;
+                lower = m_rangeSettings.ProxThreshMm.getVal() / cMmPerCm;
+            }
+            else
+            {
+                upper = m_rangeSettings.DistanceThresholdHigh.getVal() / cMmPerCm;
+                lower = m_rangeSettings.DistanceThresholdLow.getVal() / cMmPerCm;
+            }
+        }
+        private bool ProximityMode
+        {
+            get { return m_rangeSettings.RangingMode.getVal() == API.VL53L1_SERIAL_COMMS_DLL.RangingMode.Proximity; }
         }
         /// <summary>
         /// Capture/display of range data in progress?
@@ -184,12 +198,13 @@ namespace SciChartUtilities
             readThresholds(out m_upperThresh, out m_lowerThresh);
         }//refreshThresholds
         /// <summary>
-        /// Start of ranging
+        /// Start of ranging: thresholds and axes of the mode it ranges in
         /// </summary>
         public void start()
         {
             m_ranging = true;
             refreshThresholds();
+            refreshAxes();
         }//start
         /// <summary>
         /// End of ranging

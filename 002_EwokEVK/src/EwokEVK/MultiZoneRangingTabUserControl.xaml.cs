@@ -594,6 +594,7 @@ namespace EwokEVK
                 m_rangeSettings = m_sensorSystem.rangeSettings();
                 refreshData();
                 initialiseApiControls();
+                refreshSettings();
             }
 
             // OnlineEvent tunnels to the control panel's OnlineHandler, which was registered in
@@ -715,6 +716,7 @@ namespace EwokEVK
 
                 if (args.Msg == "roiselect")
                 {
+                    resizeDataDisplay(this, e);
                 }
             }
 

@@ -330,9 +330,10 @@ namespace EwokEVK
         {
             get
             {
-                // A calibration counts as done whether it was performed in this session or loaded.
+                // As the model's SystemCalState counts it: done by auto calibration, or written to
+                // the device (ManualCal); data loaded but not yet written is not.
                 return m_sensorSystem.AutoCal.RefSpadCalState == AutoCalibration.CalState.AutoCal
-                    || m_sensorSystem.AutoCal.RefSpadCalState == AutoCalibration.CalState.LoadFromFile;
+                    || m_sensorSystem.AutoCal.RefSpadCalState == AutoCalibration.CalState.ManualCal;
             }
         }
 
@@ -341,7 +342,7 @@ namespace EwokEVK
             get
             {
                 return m_sensorSystem.AutoCal.XTalkCalState == AutoCalibration.CalState.AutoCal
-                    || m_sensorSystem.AutoCal.XTalkCalState == AutoCalibration.CalState.LoadFromFile;
+                    || m_sensorSystem.AutoCal.XTalkCalState == AutoCalibration.CalState.ManualCal;
             }
         }
 
@@ -350,7 +351,7 @@ namespace EwokEVK
             get
             {
                 return m_sensorSystem.AutoCal.OffsetCalState == AutoCalibration.CalState.AutoCal
-                    || m_sensorSystem.AutoCal.OffsetCalState == AutoCalibration.CalState.LoadFromFile;
+                    || m_sensorSystem.AutoCal.OffsetCalState == AutoCalibration.CalState.ManualCal;
             }
         }
 

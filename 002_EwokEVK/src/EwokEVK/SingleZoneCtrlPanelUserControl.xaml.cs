@@ -99,8 +99,9 @@ namespace EwokEVK
         }
 
         /// <summary>
-        /// Shows the state of the three calibrations: green once done in this session or loaded
-        /// from file, red otherwise. In multi-zone use the offset is the multi-zone offset.
+        /// Shows the state of the three calibrations: green once done (AutoCal or ManualCal, as the
+        /// model's SystemCalState counts them), red otherwise. In multi-zone use the offset is the
+        /// multi-zone offset.
         /// </summary>
         public void refreshDisplay()
         {
@@ -112,7 +113,7 @@ namespace EwokEVK
 
         private static SolidColorBrush calStatusBrush(AutoCalibration.CalState state)
         {
-            bool calibrated = state == AutoCalibration.CalState.AutoCal || state == AutoCalibration.CalState.LoadFromFile;
+            bool calibrated = state == AutoCalibration.CalState.AutoCal || state == AutoCalibration.CalState.ManualCal;
             return calibrated ? GuiUtility.stGreenBrush() : GuiUtility.stRedBrush();
         }
 

@@ -150,6 +150,7 @@ namespace EwokEVK
         public void InitialiseControls()
         {
             // Setup event listeners
+            AddHandler(ThresholdRangingTabUserControl.OnlineEvent, new RoutedEventHandler(ctrlpanel.OnlineHandler));
             AddHandler(ThresholdRangingTabUserControl.RefreshEvent, new RoutedEventHandler(rangedisplay.RefreshHandler));
             AddHandler(ThresholdRangingTabUserControl.RefreshEvent, new RoutedEventHandler(sgnratedisplay.RefreshHandler));
             AddHandler(ThresholdRangingTabUserControl.RefreshEvent, new RoutedEventHandler(ctrlpanel.RefreshHandler));

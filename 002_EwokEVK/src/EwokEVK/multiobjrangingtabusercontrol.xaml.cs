@@ -116,6 +116,10 @@ namespace EwokEVK
 
                 // Initialise API controls.
                 initialiseApiControls();
+                signalratestemmax.UserInputEventHandler += userInputAction;
+                rangemax.UserInputEventHandler += userInputAction;
+                rangemin.UserInputEventHandler += userInputAction;
+                ctrlpanel.UserInputAction += userInputAction;
                 // Set binding source
                 this.DataContext = this;
                 // Set event handlers
@@ -133,18 +137,11 @@ namespace EwokEVK
         /// </summary>
         private void initialiseApiControls()
         {
-            // Each call adds another UserInputEventHandler subscription. setOnline calls this
-            // again on every connect, so after n connects one edit runs userInputAction n+1 times.
+            // setOnline calls this again on every connect; the constructor subscribes to the
+            // controls' input once.
             signalratestemmax.Initialise(m_generalSettings.SignalRateStemMax);
-            signalratestemmax.UserInputEventHandler += userInputAction;
-
             rangemax.Initialise(m_generalSettings.RangeDisplayMax);
-            rangemax.UserInputEventHandler += userInputAction;
-
             rangemin.Initialise(m_generalSettings.RangeDisplayMin);
-            rangemin.UserInputEventHandler += userInputAction;
-
-            ctrlpanel.UserInputAction += userInputAction;
         }
 
         /// <summary>

@@ -170,6 +170,12 @@ namespace EwokEVK
                                     MainWindow.setDataLogCount((int)wParam);
                                 }
                                 else
+                                    if (msg == (int)Commands.DataLogCount)
+                                    {
+                                        EwokApp MainWindow = (EwokApp)HwndSource.FromHwnd(hWnd).RootVisual;
+                                        MainWindow.setDataLogCount((int)wParam);
+                                    }
+                                else
                                     if (msg == (int)Commands.Close)
                                     {
                                         EwokApp MainWindow = (EwokApp)HwndSource.FromHwnd(hWnd).RootVisual;
