@@ -252,7 +252,7 @@ namespace EwokEVK
             }
             catch (Exception ex)
             {
-                Utility.commonErrorMsgBox(SensorId.DeviceName + " Failure", ex.Message);
+                reportError(SensorId.DeviceName + " Failure", ex.Message);
             }
         }
 
