@@ -318,7 +318,8 @@ namespace SciChartUtilities
         public void reset()
         {
             //2016-11-07
-            m_rangeThreshPlotData[0].Clear();
+            foreach (var series in m_rangeThreshPlotData)
+                if (series != null) series.Clear();
         }//reset
     }//LiteRangeDisplayUserControl_SciChart
 }//SciChartUtilities
