@@ -211,7 +211,7 @@ namespace SciChartUtilities
         public Boolean Ranging
         {
             get { return m_ranging; }
-            set { m_ranging = value; }
+            set { m_ranging = value; OnPropertyChanged("Ranging"); }
         }//Ranging
         //-------------------------------------------
         // public methods
