@@ -190,7 +190,7 @@ namespace SciChartUtilities
                 // the same object is cleared and reused.
                 if ((m_meshDataSeries == null) || (m_meshDataSeries.XSize != xAxisSize) || (m_meshDataSeries.ZSize != xAxisSize))
                 {
-                    m_meshDataSeries = new UniformGridDataSeries3D<double>((int)xAxisSize, (int)xAxisSize) { StepX = cAxisIncrement, StepZ = 1, SeriesName = "Uniform Surface Mesh" };
+                    m_meshDataSeries = new UniformGridDataSeries3D<double>((int)xAxisSize, (int)xAxisSize) { StepX = cAxisSizeSpads / (xAxisSize - 1.0), StepZ = cAxisSizeSpads / (xAxisSize - 1.0), SeriesName = "Uniform Surface Mesh" };
                 }
 
                 m_meshDataSeries.Clear();
