@@ -303,7 +303,9 @@ namespace SciChartUtilities
         //
         public void suspendUpdates()
         {
-            this.sciChart.SuspendUpdates();
+            using (this.sciChart.SuspendUpdates())
+            {
+            }
         }
     }
 }
