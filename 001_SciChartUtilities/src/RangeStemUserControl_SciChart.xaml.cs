@@ -189,8 +189,8 @@ namespace SciChartUtilities
                 m_maxSignalRateAutoScale_mcps = m_generalSettings.SignalRateStemMax.Default;
 
                 // objectCount must not exceed 4 or the count of rangeData, otherwise indexing
-                // throws and the catch below reports it. Slots at or beyond objectCount are not
-                // cleared here, so they keep their earlier points and labels.
+                // throws and the catch below reports it. Slots at or beyond objectCount are
+                // cleared after this loop, and their labels are hidden.
                 for (int i = 0; i < objectCount; i++)
                 {
                     // Clear the series data before we start
@@ -292,6 +292,14 @@ namespace SciChartUtilities
                         m_listToolTip[i].Text = "";
                         m_listToolTip[i].Visibility = Visibility.Hidden;
                     }
+                }
+
+                for (int i = objectCount; i < m_rangeRatePlotData.Length; i++)
+                {
+                    m_rangeRatePlotData[i].Clear();
+                    m_additionalPlotData[i].Clear();
+                    m_listToolTip[i].Text = "";
+                    m_listToolTip[i].Visibility = Visibility.Hidden;
                 }
 
                 m_maxSignalRateAutoScale_mcps += 0.5;
