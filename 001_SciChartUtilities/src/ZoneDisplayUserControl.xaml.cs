@@ -396,7 +396,7 @@ namespace SciChartUtilities
                          {
                              if (m_rangeSettings.OutputMode.getVal() == OutputMode.All)
                              {
-                                 calculateXZVals(m_rangeSettings.RoiList[(int)rangeData[i].roiId], rangeData[i].objectId, out xPos, out zPos);
+                                 calculateXZVals(m_rangeSettings.RoiList[(int)rangeData[i].roiId], objectId, out xPos, out zPos);
                              }
                              else
                              {
@@ -409,7 +409,7 @@ namespace SciChartUtilities
                          }
                          else if (m_rangeSettings.OutputMode.getVal() == OutputMode.All)
                              {
-                                 calculateXZVals(roiMode, (uint) rangeData[i].roiId, rangeData[i].objectId, roiSize, out xPos, out zPos);
+                                 calculateXZVals(roiMode, (uint) rangeData[i].roiId, objectId, roiSize, out xPos, out zPos);
                          }
                              else
                              {
