@@ -103,6 +103,10 @@ namespace CsvDisplay
             {
                 MessageBox.Show(ex.Message, "ERROR in CsvFile::loadFile()");
             }
+            finally
+            {
+                this.closeFile();
+            }
         }
 
         public Dictionary<string, string> getLabels()
