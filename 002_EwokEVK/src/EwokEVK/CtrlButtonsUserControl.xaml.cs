@@ -236,6 +236,7 @@ namespace EwokEVK
 				// differs from m_online.
 				if (m_online != isOnline)
 				{
+					m_online = isOnline;
 					// set keyboard focus to start button to allow Ewok keyboard to initiate ranging
 					start.Focus();
 				}
@@ -486,9 +487,8 @@ namespace EwokEVK
 
 				if (m_baudRateChanged)
 				{
-					// Writes m_baudRate, the value last read through the BaudRate getter, back to
-					// the connector.
-					m_serialConnector.BaudRate = m_baudRate;
+					// Writes the rate for the currently selected baud rate index to the connector.
+					m_serialConnector.BaudRate = getBaudRate(m_baudRateId);
 					m_baudRateChanged = false;
 					OnPropertyChanged("BaudRate");
 				}
