@@ -60,6 +60,7 @@ namespace EwokEVK
         private bool m_roiRightOverride = false;
         private bool m_roiTopOverride = false;
         private bool m_roiBottomOverride = false;
+        private bool m_roiSaved = false;
 
         private bool m_developerMode = false;
 
@@ -110,6 +111,7 @@ namespace EwokEVK
                         m_roiRightOverride = m_rangeSettings.RoiRight.OverrideDflt;
                         m_roiTopOverride = m_rangeSettings.RoiTop.OverrideDflt;
                         m_roiBottomOverride = m_rangeSettings.RoiBottom.OverrideDflt;
+                        m_roiSaved = true;
 
                         m_rangeSettings.RoiLeft.overrideDflt(true);
                         m_rangeSettings.RoiRight.overrideDflt(true);
@@ -145,7 +147,7 @@ namespace EwokEVK
         {
             try
             {
-                if (ApplicationOnline)
+                if (ApplicationOnline && m_roiSaved)
                 {
                     // Flags are restored before values, matching the order in loaded where
                     // overrides were enabled before setting values.
@@ -158,6 +160,7 @@ namespace EwokEVK
                     m_rangeSettings.RoiRight.setVal((int)(m_oldRoiSetting.right));
                     m_rangeSettings.RoiTop.setVal((int)(m_oldRoiSetting.top));
                     m_rangeSettings.RoiBottom.setVal((int)(m_oldRoiSetting.bottom));
+                    m_roiSaved = false;
                 }
             }
             catch (Exception ex)
