@@ -445,13 +445,13 @@ namespace EwokEVK
                     OnPropertyChanged("File2Enabled");
                     OnPropertyChanged("File1Visibility");
 
+                    // Unmerge while display 1 still holds the previous file's boxes.
+                    mergelog.IsChecked   = false;
+
                     m_display[DisplayId.Display1].openCsvFile(filePath, new RoutedEventHandler(check1_Click));                    
 
                     //clear log state
                     dualaxis1.IsChecked  = false;                                       
-                    // Clearing a box that was checked raises its Unchecked handler, which then
-                    // runs against the display that was just loaded.
-                    mergelog.IsChecked   = false;
 
 
                 }
@@ -483,14 +483,14 @@ namespace EwokEVK
                     OnPropertyChanged("File2Visibility");
                     OnPropertyChanged("TwoFilesDisplayed");
 
+                    // Unmerge while display 2 still holds the previously merged file's boxes.
+                    mergelog.IsChecked   = false;
+
 
                     m_display[DisplayId.Display2].openCsvFile(filePath, new RoutedEventHandler(check2_Click));
 
                     //clear log state                    
                     dualaxis2.IsChecked  = false;                  
-                    // Clearing a box that was checked raises its Unchecked handler, which then
-                    // runs against the display that was just loaded.
-                    mergelog.IsChecked   = false;
 
 
                     
