@@ -61,7 +61,12 @@ namespace EwokEVK
 
         public static readonly DependencyProperty VerticalCtrlsProperty =
             DependencyProperty.Register("VerticalCtrls", typeof(Boolean), typeof(ThresholdCtrlsUserControl),
-                new PropertyMetadata(false));
+                new PropertyMetadata(false, OnVerticalCtrlsChanged));
+
+        private static void OnVerticalCtrlsChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            ((ThresholdCtrlsUserControl)d).setVerticalCtrls((bool)e.NewValue);
+        }
 
         #endregion
 
