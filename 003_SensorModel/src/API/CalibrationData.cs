@@ -361,7 +361,8 @@ namespace API
             Array.Copy(calData.RefSpadEnables, m_refSpadEnables, m_refSpadEnables.Length);
             Array.Copy(calData.RetSpadEnables, m_retSpadEnables, m_retSpadEnables.Length);
             
-            Array.Copy(calData.MzOffsetData, m_mzOffsetCalData, calData.MzOffsetData.Length);
+            m_mzOffsetCalData = (float[])calData.MzOffsetData.Clone();
+            m_mzOffsetCalFullData = (VL53L1_SingleRoiOffsetCalData[])calData.m_mzOffsetCalFullData.Clone();
 
             m_rangingMode = calData.RangingMode;
 
@@ -1225,8 +1226,8 @@ namespace API
                     byteHexVal += m_hexToEnablesCountArray[charHexVal];
                 }
 
-                // The whole byte is kept only while the running total stays strictly under the
-                // target count.
+                // The whole byte is kept while the running total does not exceed the target
+                // count; reaching the count exactly stops the scan.
                 if (totalEnableCount + byteHexVal < m_refSpadEnableCount)
                 {
                     tempShortArray[byteInd] = refSpadByte;
@@ -1243,6 +1244,7 @@ namespace API
                 }
                 else
                 {
+                    tempShortArray[byteInd] = refSpadByte;
                     break;
                 }
             }
@@ -1279,10 +1281,10 @@ namespace API
         {
             byte retByte = 0;
 
-            // Index 0 of this padded binary string is the most significant bit, but the loop below
-            // gives character i the weight 2 to the power i. For example, 0xF0 with 2 SPADs
-            // remaining gives "11110000"; the first two '1' characters add 1 and 2, so the result
-            // is 0x03.
+            // Index 0 of this padded binary string is the most significant bit, so the loop below
+            // reads it from the end and gives bit i the weight 2 to the power i. For example, 0xF0
+            // with 2 SPADs remaining gives "11110000"; the two lowest set bits add 16 and 32, so
+            // the result is 0x30.
             var spadByteStr = Convert.ToString(enablesByte, 2).PadLeft(8, '0');
 
             int numActiveSpads = 0;
@@ -1291,7 +1293,7 @@ namespace API
                 if (numActiveSpads == activeSpadsRemaining)
                     break;
 
-                if (spadByteStr[i] == '1')
+                if (spadByteStr[(int)cBitsPerByte - 1 - i] == '1')
                 {
                     retByte += (byte)Math.Pow(cBase2, i);
                     numActiveSpads++;
@@ -1337,7 +1339,7 @@ namespace API
             else if (m_refSpadLocation == 3)
             {
                 var tempArray = ShiftRefBytes();
-                Array.Copy(tempArray, 0, fullRefSpadByteArray, 3, 6);
+                Array.Copy(tempArray, 0, fullRefSpadByteArray, 2, 6);
             }
 
             return fullRefSpadByteArray;
