@@ -46,6 +46,14 @@ namespace API
             {
                 throw new Exception(string.Format("{0}:{1}", Utility.methodName(), e.Message));
             }
+            finally
+            {
+                // The whole file has been read by now, so release the handle.
+                if (m_roiReader != null)
+                {
+                    m_roiReader.Dispose();
+                }
+            }
         }
         #endregion
 
