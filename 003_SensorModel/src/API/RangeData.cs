@@ -195,16 +195,15 @@ namespace API
 
         public void setMeasurementData(VL53L1_RangeMeasurementData measData, long timestamp_ms, float rangeTime_ms, float cycleTime_ms, float freq, float correction = 1f)
         {
-            // The filter is fed the previous trueRange_cm before it is overwritten below, so it
-            // always lags one sample; a reading with no objects empties it instead of adding a
-            // stale value.
+            // The filter is fed the current corrected range; a reading with no objects empties it
+            // instead of adding a value.
             if (measData.objects == 0)
             {
                 trueRangeFilter_cm.clear();
             }
             else
             {
-                trueRangeFilter_cm.add(trueRange_cm);
+                trueRangeFilter_cm.add(correction*measData.rangeMedian_mm / 10f);
             }
 
             // Only trueRange_cm gets the correction factor; min, median and max stay uncorrected.
