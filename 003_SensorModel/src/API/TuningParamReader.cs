@@ -341,9 +341,13 @@ namespace API
                      m_previousFileLastWriteTime != m_latestFileLastWriteTime)
                 {
 
-                    // A file still matching the default's write time only moves the stored time on
-                    // and keeps current state; ReadRequired stays true.
+                    // A file still matching the default's write time moves the stored time on and
+                    // clears the read state, keeping the fall back flags; ReadRequired stays true.
                     m_previousFileLastWriteTime = m_latestFileLastWriteTime;
+                    m_tuningParamList.Clear();
+                    m_tuningParamsOkay = false;
+                    m_tuningParamsSet = false;
+                    m_tuningParamsEmpty = false;
 
                 }
                 //file is changed
