@@ -23,7 +23,7 @@ namespace Comms
         public enum RegulatorState {Disable = 0x00, Enable = 0x01}
 
         [DllImport("RANGING_SENSOR_COMMS.dll", CallingConvention = CallingConvention.Cdecl)]
-        public static extern uint RANGING_SENSOR_COMMS_Enum_Devices(UInt32 dwDeviceIDArraySize, [MarshalAs(UnmanagedType.LPArray, ArraySubType = UnmanagedType.U8)] byte[] pcDeviceIDArray, ref uint pdwNumDevicesFound);
+        public static extern uint RANGING_SENSOR_COMMS_Enum_Devices(UInt32 dwDeviceIDArraySize, [MarshalAs(UnmanagedType.LPArray, ArraySubType = UnmanagedType.U1)] byte[] pcDeviceIDArray, ref uint pdwNumDevicesFound);
         
         /// <summary>
         /// Speed is given in kHz.
@@ -46,7 +46,7 @@ namespace Comms
         public static extern uint RANGING_SENSOR_COMMS_Get_Error_Text([MarshalAs(UnmanagedType.LPStr)] StringBuilder strDisplay);
 
         [DllImport("RANGING_SENSOR_COMMS.dll", CallingConvention = CallingConvention.Cdecl)]
-        public static extern uint RANGING_SENSOR_COMMS_Read_EVK_Firmware_Version([MarshalAs(UnmanagedType.LPArray, ArraySubType = UnmanagedType.U8)] byte[] pcValues, UInt32 dwBufferSize);
+        public static extern uint RANGING_SENSOR_COMMS_Read_EVK_Firmware_Version([MarshalAs(UnmanagedType.LPArray, ArraySubType = UnmanagedType.U1)] byte[] pcValues, UInt32 dwBufferSize);
         #endregion imports
 
         /// <summary>
