@@ -187,13 +187,13 @@ namespace SensorModel
 							float selectedRange_percent = 0;
 
 							// Clamping into [min, max] keeps the percentage between 0 and 100.
-							// Equal min and max would divide by zero here.
+							// Equal min and max give 0% rather than dividing by zero.
 							rangeMeasurement_mm = Utility.greaterOf((float)lowRange_mm, rangeMeasurement_mm);
 							rangeMeasurement_mm = Utility.lesserOf((float)highRange_mm, rangeMeasurement_mm);
 
 							// Example: a 750 mm reading with limits 500..1000 gives
 							// (750-500)*100/500 = 50%.
-							selectedRange_percent = ((float)rangeMeasurement_mm - lowRange_mm) * 100 / ((float)highRange_mm - lowRange_mm);
+							selectedRange_percent = (highRange_mm != lowRange_mm) ? ((float)rangeMeasurement_mm - lowRange_mm) * 100 / ((float)highRange_mm - lowRange_mm) : 0;
 
 							if (m_heatmapSettings.GrayScale.getVal())
 							{
@@ -332,9 +332,9 @@ namespace SensorModel
 				min_mm = (float)(Math.Floor((median_mm - rangeDelta_mm) / 1) * 1);
 				max_mm = (float)(Math.Ceiling((median_mm + rangeDelta_mm) / 1) * 1);
 
-				// Abs keeps the limit non-negative when median minus delta goes below zero, which
-				// can move the floor away from the readings.
-				m_heatmapSettings.RangeColourGradientMinMm.setVal((int)Math.Abs(min_mm));
+				// The floor is held at zero when median minus delta goes below zero, so it stays
+				// below the readings.
+				m_heatmapSettings.RangeColourGradientMinMm.setVal((int)Math.Max(0f, min_mm));
 				m_heatmapSettings.RangeColourGradientMaxMm.setVal((int)Math.Abs(max_mm));
 			}
 			catch (Exception ex)
