@@ -239,12 +239,12 @@ namespace SensorModel
             readRemovableDevices(ref removableDriveList); // Update the list 
             performAutoDetect(removableDriveList); // New list or not, re-find an autodetected Nucleo
 
-            if( m_nucleoAutoDetected )
+            if( m_nucleoAutoDetected || m_nucleoManualSelected )
             {
                 flashFw(baudRate);
             }
 
-            return m_nucleoAutoDetected;
+            return m_nucleoAutoDetected || m_nucleoManualSelected;
         }
 
 
@@ -283,7 +283,7 @@ namespace SensorModel
                 // one, so a failed scan counts as no drives found.
                 removableDriveList = (from d in DriveInfo.GetDrives()
                                       where d.DriveType == DriveType.Removable
-                                      select new RemovableDrive { Drive = d.Name, Label = d.VolumeLabel }).ToList();
+                                      select new RemovableDrive { Drive = d.Name, Label = d.IsReady ? d.VolumeLabel : "" }).ToList();
             }
             catch (Exception e)
             {
