@@ -72,9 +72,9 @@ namespace SensorModel {
         public bool LogComplete {
             get {
                 bool result = false;
-                // With m_dataLogMaxSamples at 0, the log counts as complete as soon as logging is
-                // on. The m_dataLogInfinite flag is not checked here.
-                if (m_logData && ( m_dataLogSampleCount >= m_dataLogMaxSamples )) {
+                // A finite log counts as complete once the sample count reaches m_dataLogMaxSamples.
+                // An infinite log (m_dataLogInfinite) never counts as complete.
+                if (m_logData && !m_dataLogInfinite && ( m_dataLogSampleCount >= m_dataLogMaxSamples )) {
                     result = true;
                 }
                 return result;
