@@ -123,8 +123,9 @@ namespace SensorModel {
                     // Skipped while a reset is in progress so polling does not reopen comms
                     // mid-reset.
                     if (!m_resetting && !m_ewokBar) {
-                        // Only a full reconnect when offline with comms down; otherwise just ping,
-                        // and a failed ping drops back to offline via the catch.
+                        // Only a full reconnect when offline with comms down; otherwise ping and, if
+                        // still offline, bring the device back online; a failed ping drops back to
+                        // offline via the catch.
                         if (m_offline && !m_apiRef.CommsInitialised) {
                             m_apiRef.initialiseComms(false);
                             if (m_apiRef.CommsInitialised) { //if serial device detected in operational mode, goonline
@@ -137,6 +138,11 @@ namespace SensorModel {
                         }
                         else {
                             m_sensorIdRef.ping();
+                            if (m_offline) {
+                                initialiseDevice();
+                                m_sensorIdRef.readId();
+                                m_offline = false;
+                            }
                         }
                     }
                     if (m_ewokBar) {
