@@ -271,6 +271,8 @@ namespace SensorModel
             m_autoConnecting = false;
             m_comInitFailed = true;
             m_failedComPort = m_device.ComPort;
+            updateConnectionStatus(AutoConnectState.ComPortUnknown);
+            dispatchSetOnline();
         }
     }
     public void disconnect()
