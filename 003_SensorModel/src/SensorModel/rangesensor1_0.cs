@@ -95,10 +95,9 @@ namespace SensorModel
         /// <param name="enabled">open/close</param>
         public override void logData(bool enabled, string logFolderPath = null)
         {
-            m_logData = enabled;
-
             if (enabled)
             {
+                m_logData = enabled;
                 // data log details
                 m_dataLogSampleCount = 0;
                 m_dataLogMaxSamples = m_rangeSettings.DataLogSamples.getVal();
@@ -230,7 +229,7 @@ namespace SensorModel
                 if ( fdaMode != FlatSurfaceDetector.Mode.Off)
                 {
                     performFlatSurfaceCheck(fdaMode, rangeData);
-                    if (m_logData)
+                    if (m_logData && (m_dataLogInfinite || (m_dataLogSampleCount <= m_dataLogMaxSamples)))
                     {
                         // The flat surface results go on the same log line as the multizone row.
                         // That row was written with its end-of-line flag false in this case (see
