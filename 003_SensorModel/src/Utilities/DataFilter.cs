@@ -56,7 +56,7 @@ namespace Utilities
         //
         public DataFilter( int maxSize, bool damping = false )
         {
-            // maxSize is the window length; add() only trims when Count equals it exactly, so it
+            // maxSize is the window length; add() trims when Count reaches or exceeds it, so it
             // must be at least 1 for the window to hold.
             m_maxSize = maxSize;                  // store the maxsize
             m_peak = cInvalidPeak;                // reset the peak
@@ -118,11 +118,11 @@ namespace Utilities
                 //
                 // Check for a full buffer, remove first element if full
                 //
-                if( m_data.Count == m_maxSize )
+                if( m_data.Count >= m_maxSize )
                 {
-                    // Drops the oldest reading so the list acts as a sliding window of the most
+                    // Drops the oldest readings so the list acts as a sliding window of the most
                     // recent maxSize values.
-                    m_data.RemoveAt( 0 );
+                    m_data.RemoveRange( 0, m_data.Count - m_maxSize + 1 );
                 }
                 else if( m_data.Count == 0 )
                 {
@@ -179,8 +179,8 @@ namespace Utilities
         //
         public void resize( int size )
         {
-            // Does not trim existing data; if shrunk below Count, the window stays oversized and
-            // add() no longer removes anything because Count never equals the new size.
+            // Does not trim existing data immediately; if shrunk below Count, the next add()
+            // drops the oldest readings down to the new size.
             m_maxSize = size;
         }
 
