@@ -10,8 +10,8 @@ namespace Utilities
     public class DataFilter2D
     {
         /// <summary>
-        /// Two independent windows; a NaN or infinite coordinate is dropped on one axis only, which
-        /// misaligns X and Y pairs.
+        /// Two independent windows; a point with a NaN or infinite coordinate is dropped from both
+        /// axes so X and Y stay paired.
         /// </summary>
         protected DataFilter m_xAxis;
         protected DataFilter m_yAxis;
@@ -24,6 +24,11 @@ namespace Utilities
 
         public void add( PointF point )
         {
+            if( float.IsNaN( point.X ) || float.IsInfinity( point.X ) ||
+                float.IsNaN( point.Y ) || float.IsInfinity( point.Y ) )
+            {
+                return;
+            }
             m_xAxis.add( point.X );
             m_yAxis.add( point.Y );
         }
