@@ -329,6 +329,42 @@ namespace Utilities
                             info.SetValue( data, fieldData );
                         }
                     }
+                    else if( fieldType.Equals( typeof( Int32 ) ) )
+                    {
+                        Int32 fieldData = 0;
+                        bool success = ReadDataItem( sectionStr, info.Name, ref fieldData );
+                        if( success )
+                        {
+                            info.SetValue( data, fieldData );
+                        }
+                    }
+                    else if( fieldType.Equals( typeof( UInt32 ) ) )
+                    {
+                        UInt32 fieldData = 0;
+                        bool success = ReadDataItem( sectionStr, info.Name, ref fieldData );
+                        if( success )
+                        {
+                            info.SetValue( data, fieldData );
+                        }
+                    }
+                    else if( fieldType.Equals( typeof( bool ) ) )
+                    {
+                        bool fieldData = false;
+                        bool success = ReadDataItem( sectionStr, info.Name, ref fieldData );
+                        if( success )
+                        {
+                            info.SetValue( data, fieldData );
+                        }
+                    }
+                    else if( fieldType.Equals( typeof( string ) ) )
+                    {
+                        string fieldData = "";
+                        bool success = ReadData( sectionStr, info.Name, ref fieldData );
+                        if( success )
+                        {
+                            info.SetValue( data, fieldData );
+                        }
+                    }
                     else if( fieldType.Equals( typeof( double ) ) )
                     {
                         double fieldData = 0;
