@@ -150,6 +150,7 @@ namespace Utilities
                     // and starts waiting for a new client.
                     pipeServer.Close();
                     m_connected = false;
+                    pendingConnected = false;
                     pipeServer = new NamedPipeServerStream( m_title, PipeDirection.Out, 2, PipeTransmissionMode.Byte, PipeOptions.Asynchronous );
                 }
             }
@@ -255,12 +256,11 @@ namespace Utilities
                     else
                     {
                         dataString += info.Name;
-                        // An array field that is not last gets no trailing comma, so the following
-                        // heading runs into it.
-                        if( info != lastInfo )
-                        {
-                            dataString += ",";
-                        }
+                    }
+                    // Every field except the last is followed by a comma.
+                    if( info != lastInfo )
+                    {
+                        dataString += ",";
                     }
                 }
 
@@ -344,9 +344,8 @@ namespace Utilities
                             int arrayIndex = 0;
                             foreach ( object obj in array )
                             {
-                                // obj.ToString() uses the current culture; the culture is passed
-                                // as a format argument and is not applied.
-                                dataString += string.Format( obj.ToString(), usCulture );
+                                // Values are formatted with the US culture.
+                                dataString += string.Format( usCulture, "{0}", obj );
 
                                 //
                                 // Check for another value to be written
@@ -364,7 +363,7 @@ namespace Utilities
                     }
                     else
                     {
-                        dataString += string.Format( info.GetValue( data ).ToString(), usCulture );
+                        dataString += string.Format( usCulture, "{0}", info.GetValue( data ) );
                     }
 
                     //
