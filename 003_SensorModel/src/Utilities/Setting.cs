@@ -293,9 +293,9 @@ namespace Utilities
         /// <summary>
         /// Value redirected until cleared with reset().
         /// </summary>
-        public bool OverrideDflt { get { return m_overrideDflt; } set { value = m_overrideDflt; } }
+        public bool OverrideDflt { get { return m_overrideDflt; } set { m_overrideDflt = value; } }
 
-        public bool Pending { get { return m_pending; } set { value = m_pending; } }
+        public bool Pending { get { return m_pending; } set { m_pending = value; } }
 
         public TDataType Default { get { return m_default; } set { m_default = value; } }
 
