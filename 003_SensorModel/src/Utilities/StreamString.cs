@@ -37,8 +37,17 @@ namespace Utilities
             // giving 1*256 + 44.
             len += ioStream.ReadByte();
             byte[] bytes = new byte[len];
-            ioStream.Read(bytes, 0, len);
-            inString = streamEncoding.GetString(bytes);
+            int read = 0;
+            while (read < len)
+            {
+                int n = ioStream.Read(bytes, read, len - read);
+                if (n <= 0)
+                {
+                    break;
+                }
+                read += n;
+            }
+            inString = streamEncoding.GetString(bytes, 0, read);
             return inString;
         }
 
