@@ -23,12 +23,19 @@ namespace API
             {
                 //create reader
                 m_streamReader = new StreamReader(filePath);
-                // The reader is not closed after reading, on success or failure.
                 read();
             }
             catch (Exception ex)
             {
                 throw new Exception(string.Format("{0}:{1}", Utilities.Utility.methodName(), ex.Message));
+            }
+            finally
+            {
+                // The whole file has been read by now, so release the handle.
+                if (m_streamReader != null)
+                {
+                    m_streamReader.Dispose();
+                }
             }
         }
 
