@@ -3,6 +3,7 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.Serialization;
 using API;
+using Utilities;
 using Xunit;
 using static API.VL53L1_SERIAL_COMMS_DLL;
 
@@ -64,6 +65,26 @@ namespace SensorModel.Tests
             Assert.Equal(-12, file.InnerOffset);
             file.load(RangingMode.Ranging, Settings.VL53L1Device.getVal(), false);
             Assert.Equal(-20, file.InnerOffset);
+        }
+
+        [Fact]
+        public void AMultiZoneCalibrationTakenBackFromMemoryKeepsEveryZone()
+        {
+            Connect();
+            var autoCal = ReadyAutoCal();
+            Settings.RangingMode.setVal(RangingMode.MultiZone);   // no calibration file yet: nothing to prompt about
+            Settings.RoiMode.setVal(RoiMode.Roi3x3);
+            TargetMm = 162;
+            Set(Settings.OffsetCalHeight, 150);
+            autoCal.performOffsetAutoCal();   // kept in memory for this ROI mode
+            float[] offsets = autoCal.Data.MzOffsetData;
+
+            Assert.Equal(Utility.Status.Okay, autoCal.loadFromMemory(Id.PartIdStr));   // as on coming back to Roi3x3
+            Assert.Equal(offsets, autoCal.Data.MzOffsetData);
+            uint roiCount = 0;
+            var zones = new VL53L1_SingleRoiOffsetCalData[MaxRoi];
+            autoCal.Data.getMzOffsetData(ref roiCount, ref zones);
+            Assert.Equal(offsets, zones.Take((int)roiCount).Select(z => z.rangeOffset));
         }
 
         /// <summary>

@@ -30,6 +30,7 @@ namespace SensorModel.Tests
                 // As DataLogDisplay.openCsvFile reads it for the plot.
                 var csv = new CsvFile(file);
                 csv.loadFile();
+                using (File.Open(file, FileMode.Open, FileAccess.ReadWrite, FileShare.None)) { }   // loading closes the file
                 Assert.Equal(14, csv.getLabels().Count);
                 Assert.Equal(new object[] { 12.5f, 13f }, csv.getData("trueRange_cm").Values.Select(s => s.Value));
                 Assert.Equal(new object[] { 0f, 4f }, csv.getData("status").Values.Select(s => s.Value));

@@ -23,7 +23,9 @@ namespace SensorModel.Tests
             Read(data, 3);
             Sensor.logData(false);
 
-            var lines = File.ReadAllLines(Directory.GetFiles(Path.Combine(folder, "DataLog"), "RangeData_*.csv").Single());
+            string log = Directory.GetFiles(Path.Combine(folder, "DataLog"), "RangeData_*.csv").Single();
+            using (File.Open(log, FileMode.Open, FileAccess.ReadWrite, FileShare.None)) { }   // logging off closes the file
+            var lines = File.ReadAllLines(log);
             int column = Array.IndexOf(lines[0].Split(','), "trueRange_cm");
             Assert.Equal(1 + 3, lines.Length);
             Assert.All(lines.Skip(1), row =>
