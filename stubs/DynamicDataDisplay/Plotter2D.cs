@@ -1,5 +1,5 @@
 // Stand-in for the DynamicDataDisplay charting library (Microsoft.Research.DynamicDataDisplay)
-// used by 002_EwokEVK's data-log tab. It draws nothing and holds only the members the
+// used by EwokEVK's data-log tab. It draws nothing and holds only the members the
 // project calls.
 
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Test-only stand-in for the one member of WPF's PresentationFramework that 002's CsvDisplay calls,
+// Test-only stand-in for the one member of WPF's PresentationFramework that EwokEVK's CsvDisplay calls,
 // MessageBox.Show(text, caption), so that Mono, which has no WPF, can run CsvDisplay in the tests.
 // It writes the message to standard error. The program itself uses the real WPF assembly.
 namespace System.Windows

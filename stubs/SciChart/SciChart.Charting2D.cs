@@ -1,4 +1,4 @@
-// Stand-in for the SciChart charting library used by 001_SciChartUtilities.
+// Stand-in for the SciChart charting library used by SciChartUtilities.
 // It draws nothing and holds only the members the project calls.
 // This file: the 2D chart (XAML namespace http://schemas.abtsoftware.co.uk/scichart).
 using System;

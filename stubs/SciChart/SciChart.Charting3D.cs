@@ -1,4 +1,4 @@
-// Stand-in for the SciChart charting library used by 001_SciChartUtilities.
+// Stand-in for the SciChart charting library used by SciChartUtilities.
 // It draws nothing and holds only the members the project calls.
 // This file: the 3D chart (XAML namespace http://schemas.abtsoftware.co.uk/scichart3D).
 using System;
@@ -150,8 +150,8 @@ namespace SciChart.Charting3D.RenderableSeries
     using SciChart.Charting3D.Model;
     using SciChart.Charting3D.PointMarkers;
 
-    public enum MeshPaletteMode { HeightMapSolidCells }   // only the member 001 uses
-    public enum DrawMeshAs { SolidWireFrame }             // only the member 001 uses
+    public enum MeshPaletteMode { HeightMapSolidCells }   // only the member SciChartUtilities uses
+    public enum DrawMeshAs { SolidWireFrame }             // only the member SciChartUtilities uses
 
     public interface IRenderableSeries3D { }
 
@@ -289,7 +289,7 @@ namespace SciChart.Charting3D
     }
 }
 
-// Namespaces that 001 only imports (RangeDisplayUserControl.xaml.cs:10-14, LineGeometry.cs:8, QuadGeometry.cs:8);
+// Namespaces that SciChartUtilities only imports (RangeDisplayUserControl.xaml.cs:10-14, LineGeometry.cs:8, QuadGeometry.cs:8);
 // nothing in them is used.
 namespace SciChart.Charting3D.Drawing { public static class NamespaceAnchor { } }
 namespace SciChart.Charting3D.Model3D { public static class NamespaceAnchor { } }

@@ -1,4 +1,4 @@
-// Stand-in for the SciChart charting library used by 001_SciChartUtilities.
+// Stand-in for the SciChart charting library used by SciChartUtilities.
 // It draws nothing and holds only the members the project calls.
 // This file: ranges and update suspension shared by the 2D and 3D parts.
 using System;
@@ -35,5 +35,5 @@ namespace SciChart.Core.Framework
     }
 }
 
-// Namespace that 001 only imports (RangeStemUserControl_SciChart.xaml.cs); nothing in it is used.
+// Namespace that SciChartUtilities only imports (RangeStemUserControl_SciChart.xaml.cs); nothing in it is used.
 namespace SciChart.Core.Extensions { public static class NamespaceAnchor { } }

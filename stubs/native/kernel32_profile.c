@@ -1,5 +1,5 @@
 /* Stand-in for the two Windows kernel32 profile-string calls that
- * 003_SensorModel/src/Utilities/IniFile.cs imports (GetPrivateProfileString,
+ * SensorModel/src/Utilities/IniFile.cs imports (GetPrivateProfileString,
  * WritePrivateProfileString; ANSI strings, UTF-8 under Mono): a plain INI file reader and writer
  * with the Win32 rules the program relies on.  Section and key names match case-insensitively; a
  * missing file, section or key gives the default; at most size-1 characters are copied and the

@@ -1,5 +1,5 @@
 /* Stand-in for NucleoUtility.dll, the kit's BOARD UTILITY that reads the Nucleo board's ST-Link
- * details (003_SensorModel/src/Comms/NucleoUtility.cs).  It talks to no board: connecting
+ * details (SensorModel/src/Comms/NucleoUtility.cs).  It talks to no board: connecting
  * remembers the device id it was given, and the board info reports that id with an ST-Link
  * firmware V2J37 (passes SerialConnector's V2J26 minimum).  cdecl; NucleoBoardInfo as marshalled
  * (CharSet.Unicode: the strings are inline UTF-16). */

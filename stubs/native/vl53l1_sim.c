@@ -8,7 +8,7 @@
  * The I2C log is the driver's, so a boot leaves it be: from VL53L1_enableTrace to
  * VL53L1_disableTrace each entry point called appends a line with its name to the file given.
  * Only the entry points the program calls are here; all cdecl, layouts as marshalled by
- * 003_SensorModel/src/API/VL53L1_SERIAL_COMMS_DLL.cs.  Built by SensorModel.Tests.csproj. */
+ * SensorModel/src/API/VL53L1_SERIAL_COMMS_DLL.cs.  Built by SensorModel.Tests.csproj. */
 #include <stddef.h>
 #include <stdint.h>
 #include <stdio.h>

@@ -14,7 +14,7 @@ namespace SensorModel.Tests
         public void ThePageThatAppXamlStartsIsACompiledPageOfTheProgram()
         {
             // The test runs in tests/SensorModel.Tests/bin/Debug/net48.
-            string appXaml = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../002_EwokEVK/src/EwokEVK/App.xaml");
+            string appXaml = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../EwokEVK/src/EwokEVK/App.xaml");
             string startupUri = XDocument.Load(appXaml).Root.Attribute("StartupUri").Value;
 
             // WPF resolves the startup URI against the application root and loads that page's BAML.
