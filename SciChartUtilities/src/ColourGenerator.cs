@@ -164,10 +164,10 @@ namespace SciChartUtilities
 
         public Color getRandomColour(int id)
         {
-            int index = m_colours.Count;
+            int count = m_colours.Count;
             // The id wraps over the 64 entries, so id 64 returns the same colour as id 0. A
             // negative id gives a negative remainder and the indexer throws.
-            return this.Colours[id % index];
+            return this.Colours[id % count];
         }
 
         /// <summary>

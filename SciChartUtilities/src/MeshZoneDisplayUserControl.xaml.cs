@@ -263,7 +263,7 @@ namespace SciChartUtilities
 
         private void drawPointConnections(VL53L1_SERIAL_COMMS_DLL.RoiMode roiMode, UniformGridDataSeries3D<double> meshDataSeries)
         {
-            Color lightGray = Colors.Yellow;
+            Color lineColour = Colors.Yellow;
 
             m_pointLineDataSeries = new XyzDataSeries3D<double>();
             m_pointLineDataSeries.SeriesName = "LineSeries";
@@ -277,78 +277,78 @@ namespace SciChartUtilities
                 // and z is the first index times the same factor, which places the lines on the
                 // 0..16 AxisRange. Roi2x2 has size 5, so the factor is 4: index 1 gives 4 and
                 // index 3 gives 12. The fifth point repeats the first to close the square.
-                m_pointLineDataSeries.Append(4, meshDataSeries[1, 1], 4, new PointMetadata3D(lightGray));
-                m_pointLineDataSeries.Append(12, meshDataSeries[1, 3], 4, new PointMetadata3D(lightGray));
-                m_pointLineDataSeries.Append(12, meshDataSeries[3, 3], 12, new PointMetadata3D(lightGray));
-                m_pointLineDataSeries.Append(4, meshDataSeries[3, 1], 12, new PointMetadata3D(lightGray));
-                m_pointLineDataSeries.Append(4, meshDataSeries[1, 1], 4, new PointMetadata3D(lightGray));
+                m_pointLineDataSeries.Append(4, meshDataSeries[1, 1], 4, new PointMetadata3D(lineColour));
+                m_pointLineDataSeries.Append(12, meshDataSeries[1, 3], 4, new PointMetadata3D(lineColour));
+                m_pointLineDataSeries.Append(12, meshDataSeries[3, 3], 12, new PointMetadata3D(lineColour));
+                m_pointLineDataSeries.Append(4, meshDataSeries[3, 1], 12, new PointMetadata3D(lineColour));
+                m_pointLineDataSeries.Append(4, meshDataSeries[1, 1], 4, new PointMetadata3D(lineColour));
             }
             else if (roiMode == VL53L1_SERIAL_COMMS_DLL.RoiMode.Roi3x3)
             {
                 // Roi3x3 has size 7, so the factor is 16/6 and indices 1, 3, 5 give 2.67, 8 and
                 // 13.33. The points snake along the rows and then back along the columns, so one
                 // polyline draws the whole grid, repeating cells where it turns.
-                m_pointLineDataSeries.Append(2.67, meshDataSeries[1, 1], 2.67, new PointMetadata3D(lightGray));
-                m_pointLineDataSeries.Append(8, meshDataSeries[1, 3], 2.67, new PointMetadata3D(lightGray));
-                m_pointLineDataSeries.Append(13.33, meshDataSeries[1, 5], 2.67, new PointMetadata3D(lightGray));
+                m_pointLineDataSeries.Append(2.67, meshDataSeries[1, 1], 2.67, new PointMetadata3D(lineColour));
+                m_pointLineDataSeries.Append(8, meshDataSeries[1, 3], 2.67, new PointMetadata3D(lineColour));
+                m_pointLineDataSeries.Append(13.33, meshDataSeries[1, 5], 2.67, new PointMetadata3D(lineColour));
 
-                m_pointLineDataSeries.Append(13.33, meshDataSeries[3, 5], 8d, new PointMetadata3D(lightGray));
-                m_pointLineDataSeries.Append(8, meshDataSeries[3, 3], 8d, new PointMetadata3D(lightGray));
-                m_pointLineDataSeries.Append(2.67, meshDataSeries[3, 1], 8d, new PointMetadata3D(lightGray));
+                m_pointLineDataSeries.Append(13.33, meshDataSeries[3, 5], 8d, new PointMetadata3D(lineColour));
+                m_pointLineDataSeries.Append(8, meshDataSeries[3, 3], 8d, new PointMetadata3D(lineColour));
+                m_pointLineDataSeries.Append(2.67, meshDataSeries[3, 1], 8d, new PointMetadata3D(lineColour));
 
-                m_pointLineDataSeries.Append(2.67, meshDataSeries[5, 1], 13.33, new PointMetadata3D(lightGray));
-                m_pointLineDataSeries.Append(8, meshDataSeries[5, 3], 13.33, new PointMetadata3D(lightGray));
-                m_pointLineDataSeries.Append(13.33, meshDataSeries[5, 5], 13.33, new PointMetadata3D(lightGray));
-                m_pointLineDataSeries.Append(13.33, meshDataSeries[3, 5], 8d, new PointMetadata3D(lightGray));
-                m_pointLineDataSeries.Append(13.33, meshDataSeries[1, 5], 2.67, new PointMetadata3D(lightGray));
-                m_pointLineDataSeries.Append(8, meshDataSeries[1, 3], 2.67, new PointMetadata3D(lightGray));
-                m_pointLineDataSeries.Append(8, meshDataSeries[3, 3], 8d, new PointMetadata3D(lightGray));
-                m_pointLineDataSeries.Append(8, meshDataSeries[5, 3], 13.33, new PointMetadata3D(lightGray));
-                m_pointLineDataSeries.Append(2.67, meshDataSeries[5, 1], 13.33, new PointMetadata3D(lightGray));
-                m_pointLineDataSeries.Append(2.67, meshDataSeries[3, 1], 8d, new PointMetadata3D(lightGray));
-                m_pointLineDataSeries.Append(2.67, meshDataSeries[1, 1], 2.67, new PointMetadata3D(lightGray));
+                m_pointLineDataSeries.Append(2.67, meshDataSeries[5, 1], 13.33, new PointMetadata3D(lineColour));
+                m_pointLineDataSeries.Append(8, meshDataSeries[5, 3], 13.33, new PointMetadata3D(lineColour));
+                m_pointLineDataSeries.Append(13.33, meshDataSeries[5, 5], 13.33, new PointMetadata3D(lineColour));
+                m_pointLineDataSeries.Append(13.33, meshDataSeries[3, 5], 8d, new PointMetadata3D(lineColour));
+                m_pointLineDataSeries.Append(13.33, meshDataSeries[1, 5], 2.67, new PointMetadata3D(lineColour));
+                m_pointLineDataSeries.Append(8, meshDataSeries[1, 3], 2.67, new PointMetadata3D(lineColour));
+                m_pointLineDataSeries.Append(8, meshDataSeries[3, 3], 8d, new PointMetadata3D(lineColour));
+                m_pointLineDataSeries.Append(8, meshDataSeries[5, 3], 13.33, new PointMetadata3D(lineColour));
+                m_pointLineDataSeries.Append(2.67, meshDataSeries[5, 1], 13.33, new PointMetadata3D(lineColour));
+                m_pointLineDataSeries.Append(2.67, meshDataSeries[3, 1], 8d, new PointMetadata3D(lineColour));
+                m_pointLineDataSeries.Append(2.67, meshDataSeries[1, 1], 2.67, new PointMetadata3D(lineColour));
             }
             else if (roiMode == VL53L1_SERIAL_COMMS_DLL.RoiMode.Roi4x4)
             {
                 // Roi4x4 has size 9, so the factor is 2 and indices 1, 3, 5, 7 give 2, 6, 10 and
                 // 14. The rows are traced first, then the columns in a snake.
-                m_pointLineDataSeries.Append(2, meshDataSeries[1, 1], 2d, new PointMetadata3D(lightGray));
-                m_pointLineDataSeries.Append(6, meshDataSeries[1, 3], 2d, new PointMetadata3D(lightGray));
-                m_pointLineDataSeries.Append(10, meshDataSeries[1, 5], 2d, new PointMetadata3D(lightGray));
-                m_pointLineDataSeries.Append(14, meshDataSeries[1, 7], 2d, new PointMetadata3D(lightGray));
+                m_pointLineDataSeries.Append(2, meshDataSeries[1, 1], 2d, new PointMetadata3D(lineColour));
+                m_pointLineDataSeries.Append(6, meshDataSeries[1, 3], 2d, new PointMetadata3D(lineColour));
+                m_pointLineDataSeries.Append(10, meshDataSeries[1, 5], 2d, new PointMetadata3D(lineColour));
+                m_pointLineDataSeries.Append(14, meshDataSeries[1, 7], 2d, new PointMetadata3D(lineColour));
 
-                m_pointLineDataSeries.Append(14, meshDataSeries[3, 7], 6d, new PointMetadata3D(lightGray));
-                m_pointLineDataSeries.Append(10, meshDataSeries[3, 5], 6d, new PointMetadata3D(lightGray));
-                m_pointLineDataSeries.Append(6, meshDataSeries[3, 3], 6d, new PointMetadata3D(lightGray));
-                m_pointLineDataSeries.Append(2, meshDataSeries[3, 1], 6d, new PointMetadata3D(lightGray));
+                m_pointLineDataSeries.Append(14, meshDataSeries[3, 7], 6d, new PointMetadata3D(lineColour));
+                m_pointLineDataSeries.Append(10, meshDataSeries[3, 5], 6d, new PointMetadata3D(lineColour));
+                m_pointLineDataSeries.Append(6, meshDataSeries[3, 3], 6d, new PointMetadata3D(lineColour));
+                m_pointLineDataSeries.Append(2, meshDataSeries[3, 1], 6d, new PointMetadata3D(lineColour));
 
-                m_pointLineDataSeries.Append(2, meshDataSeries[5, 1], 10d, new PointMetadata3D(lightGray));
-                m_pointLineDataSeries.Append(6, meshDataSeries[5, 3], 10d, new PointMetadata3D(lightGray));
-                m_pointLineDataSeries.Append(10, meshDataSeries[5, 5], 10d, new PointMetadata3D(lightGray));
-                m_pointLineDataSeries.Append(14, meshDataSeries[5, 7], 10d, new PointMetadata3D(lightGray));
+                m_pointLineDataSeries.Append(2, meshDataSeries[5, 1], 10d, new PointMetadata3D(lineColour));
+                m_pointLineDataSeries.Append(6, meshDataSeries[5, 3], 10d, new PointMetadata3D(lineColour));
+                m_pointLineDataSeries.Append(10, meshDataSeries[5, 5], 10d, new PointMetadata3D(lineColour));
+                m_pointLineDataSeries.Append(14, meshDataSeries[5, 7], 10d, new PointMetadata3D(lineColour));
 
-                m_pointLineDataSeries.Append(14, meshDataSeries[7, 7], 14d, new PointMetadata3D(lightGray));
-                m_pointLineDataSeries.Append(10, meshDataSeries[7, 5], 14d, new PointMetadata3D(lightGray));
-                m_pointLineDataSeries.Append(6, meshDataSeries[7, 3], 14d, new PointMetadata3D(lightGray));
-                m_pointLineDataSeries.Append(2, meshDataSeries[7, 1], 14d, new PointMetadata3D(lightGray));
+                m_pointLineDataSeries.Append(14, meshDataSeries[7, 7], 14d, new PointMetadata3D(lineColour));
+                m_pointLineDataSeries.Append(10, meshDataSeries[7, 5], 14d, new PointMetadata3D(lineColour));
+                m_pointLineDataSeries.Append(6, meshDataSeries[7, 3], 14d, new PointMetadata3D(lineColour));
+                m_pointLineDataSeries.Append(2, meshDataSeries[7, 1], 14d, new PointMetadata3D(lineColour));
 
-                m_pointLineDataSeries.Append(2, meshDataSeries[7, 1], 14d, new PointMetadata3D(lightGray));
-                m_pointLineDataSeries.Append(2, meshDataSeries[5, 1], 10d, new PointMetadata3D(lightGray));
-                m_pointLineDataSeries.Append(2, meshDataSeries[3, 1], 6d, new PointMetadata3D(lightGray));
-                m_pointLineDataSeries.Append(2, meshDataSeries[1, 1], 2d, new PointMetadata3D(lightGray));
-                m_pointLineDataSeries.Append(6, meshDataSeries[1, 3], 2d, new PointMetadata3D(lightGray));
-                m_pointLineDataSeries.Append(6, meshDataSeries[3, 3], 6d, new PointMetadata3D(lightGray));
-                m_pointLineDataSeries.Append(6, meshDataSeries[5, 3], 10d, new PointMetadata3D(lightGray));
-                m_pointLineDataSeries.Append(6, meshDataSeries[7, 3], 14d, new PointMetadata3D(lightGray));
+                m_pointLineDataSeries.Append(2, meshDataSeries[7, 1], 14d, new PointMetadata3D(lineColour));
+                m_pointLineDataSeries.Append(2, meshDataSeries[5, 1], 10d, new PointMetadata3D(lineColour));
+                m_pointLineDataSeries.Append(2, meshDataSeries[3, 1], 6d, new PointMetadata3D(lineColour));
+                m_pointLineDataSeries.Append(2, meshDataSeries[1, 1], 2d, new PointMetadata3D(lineColour));
+                m_pointLineDataSeries.Append(6, meshDataSeries[1, 3], 2d, new PointMetadata3D(lineColour));
+                m_pointLineDataSeries.Append(6, meshDataSeries[3, 3], 6d, new PointMetadata3D(lineColour));
+                m_pointLineDataSeries.Append(6, meshDataSeries[5, 3], 10d, new PointMetadata3D(lineColour));
+                m_pointLineDataSeries.Append(6, meshDataSeries[7, 3], 14d, new PointMetadata3D(lineColour));
 
-                m_pointLineDataSeries.Append(10, meshDataSeries[7, 5], 14d, new PointMetadata3D(lightGray));
-                m_pointLineDataSeries.Append(10, meshDataSeries[5, 5], 10d, new PointMetadata3D(lightGray));
-                m_pointLineDataSeries.Append(10, meshDataSeries[3, 5], 6d, new PointMetadata3D(lightGray));
-                m_pointLineDataSeries.Append(10, meshDataSeries[1, 5], 2d, new PointMetadata3D(lightGray));
-                m_pointLineDataSeries.Append(14, meshDataSeries[1, 7], 2d, new PointMetadata3D(lightGray));
-                m_pointLineDataSeries.Append(14, meshDataSeries[3, 7], 6d, new PointMetadata3D(lightGray));
-                m_pointLineDataSeries.Append(14, meshDataSeries[5, 7], 10d, new PointMetadata3D(lightGray));
-                m_pointLineDataSeries.Append(14, meshDataSeries[7, 7], 14d, new PointMetadata3D(lightGray));
+                m_pointLineDataSeries.Append(10, meshDataSeries[7, 5], 14d, new PointMetadata3D(lineColour));
+                m_pointLineDataSeries.Append(10, meshDataSeries[5, 5], 10d, new PointMetadata3D(lineColour));
+                m_pointLineDataSeries.Append(10, meshDataSeries[3, 5], 6d, new PointMetadata3D(lineColour));
+                m_pointLineDataSeries.Append(10, meshDataSeries[1, 5], 2d, new PointMetadata3D(lineColour));
+                m_pointLineDataSeries.Append(14, meshDataSeries[1, 7], 2d, new PointMetadata3D(lineColour));
+                m_pointLineDataSeries.Append(14, meshDataSeries[3, 7], 6d, new PointMetadata3D(lineColour));
+                m_pointLineDataSeries.Append(14, meshDataSeries[5, 7], 10d, new PointMetadata3D(lineColour));
+                m_pointLineDataSeries.Append(14, meshDataSeries[7, 7], 14d, new PointMetadata3D(lineColour));
             }
         }
 
@@ -527,8 +527,7 @@ namespace SciChartUtilities
 
             uint numberRows = roiCellsDim;
 
-            uint roiCellSize = roiCellsDim;
-            uint sideVal = (((roiCellsDim * numberRows) - 1 - roiId) / roiCellSize);
+            uint sideVal = (((roiCellsDim * numberRows) - 1 - roiId) / roiCellsDim);
             uint otherSideVal = (((roiCellsDim * numberRows) - 1 - roiId) % numberRows);
 
 			xPos = ((float)otherSideVal * roiSize);

@@ -47,7 +47,7 @@ namespace SciChartUtilities
         private API.RangeData m_rangeData = new API.RangeData();
         private SolidColorBrush m_rangePlotterColour = System.Windows.Media.Brushes.Azure;
         private bool m_ranging = false;
-        int m_rangeMin_cm = 0;
+        int m_rangeMin_cm = cRange_cm_Min;
         int m_rangeMax_cm = cRange_cm_Max;
         XyDataSeries<int, float>[] m_rangePlotData = null;
         //

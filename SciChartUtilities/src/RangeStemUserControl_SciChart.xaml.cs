@@ -354,7 +354,7 @@ namespace SciChartUtilities
             double maxSignalRate = m_generalSettings.SignalRateStemMax.getVal();
             double maxRange = m_generalSettings.RangeDisplayMax.getVal();
             double minRange = m_generalSettings.RangeDisplayMin.getVal();
-            bool updateTickCount = false;
+            bool updateAxisRanges = false;
 
             // Before the first DisplayData call, the autoscale field still holds its default of
             // 0.0.
@@ -369,10 +369,10 @@ namespace SciChartUtilities
                 (sciChart.XAxis.VisibleRange.Max.CompareTo(maxRange) != 0)
                 )
             {
-                updateTickCount = true;
+                updateAxisRanges = true;
             }
 
-            if (updateTickCount)
+            if (updateAxisRanges)
             {
                 sciChart.YAxis.VisibleRange = new DoubleRange(m_signalRateMin_Mcps, maxSignalRate);
                 sciChart.XAxis.VisibleRange = new DoubleRange(minRange, maxRange);

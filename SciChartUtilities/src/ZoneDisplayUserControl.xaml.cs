@@ -163,12 +163,12 @@ namespace SciChartUtilities
             {
                 // Reports true only when a sensor system exists and is not offline, so it is
                 // always false in the designer.
-                bool offline = false;
+                bool online = false;
                 if (m_sensorSystem != null)
                 {
-                    offline = !m_sensorSystem.Offline;
+                    online = !m_sensorSystem.Offline;
                 }
-                return offline;
+                return online;
             }
             set
             {
@@ -409,20 +409,20 @@ namespace SciChartUtilities
                          }
                          else if (m_rangeSettings.OutputMode.getVal() == OutputMode.All)
                              {
-                                 calculateXZVals(roiMode, (uint) rangeData[i].roiId, objectId, roiSize, out xPos, out zPos);
+                                 calculateXZVals(roiMode, rangeData[i].roiId, objectId, roiSize, out xPos, out zPos);
                          }
                              else
                              {
-                                 calculateXZVals(roiMode, (uint) rangeData[i].roiId, roiSize, out xPos, out zPos);
+                                 calculateXZVals(roiMode, rangeData[i].roiId, roiSize, out xPos, out zPos);
                              }
                         float currentMZRange = rangeData[i].trueRange_cm;
                         // With the range filter override set, bar height and colour come from the
                         // filtered mean instead of the latest true range.
-                        if (((Setting<int>)m_generalSettings.RangeFilterSamples).OverrideDflt == true)
+                        if (m_generalSettings.RangeFilterSamples.OverrideDflt == true)
                         {
                             currentMZRange = rangeData[i].trueRangeMean;
                         }
-                             m_impulseRangeData.Append(xPos, currentMZRange, zPos, new PointMetadata3D(rangeColour((float)currentMZRange), 1, false, null));
+                             m_impulseRangeData.Append(xPos, currentMZRange, zPos, new PointMetadata3D(rangeColour(currentMZRange), 1, false, null));
                      }
                  }
 
@@ -636,19 +636,19 @@ namespace SciChartUtilities
         private void updateRoi()
         {
             RoiMode roiMode = m_rangeSettings.RoiMode.getVal();
-            float roiSize = 2;
+            float rows = 2;
             int totalSize = 4; // 2 x 2
             bool updateRoiGrid = false;
             try
             {
                 if (roiMode == RoiMode.Roi3x3 || NinePointFlatSurfaceDetect)
                 {
-                    roiSize = 3;
+                    rows = 3;
                     totalSize = 9;
                 }
                 else if (roiMode == RoiMode.Roi4x4)
                 {
-                    roiSize = 4;
+                    rows = 4;
                     totalSize = 16; 
                 }
 
@@ -656,9 +656,8 @@ namespace SciChartUtilities
                 SciChart.InvalidateElement();
 
                 
-                // In this method roiSize is the number of rows, not the cell width. Grids of 2, 3
-                // or 4 rows give a spacing of 8, 5.33 or 4 over the 16-wide plot.
-                float majorDelta = 16 / (roiSize);
+                // Grids of 2, 3 or 4 rows give a spacing of 8, 5.33 or 4 over the 16-wide plot.
+                float majorDelta = 16 / (rows);
                 if (roiMode == RoiMode.RoiCustom || roiMode == RoiMode.Roi10x10)
                 {
                        // newRoiList is evaluated first, so its stored count is refreshed on every
@@ -666,9 +665,9 @@ namespace SciChartUtilities
                        if (newRoiList() == true || m_customRoi == false)
                        {
                            totalSize = m_rangeSettings.RoiList.Count;
-                           // roiSize is the truncated row count here: five ROIs give 2 and nine
+                           // The row count is truncated here: five ROIs give 2 and nine
                            // give 3. It feeds the corner label ids for Roi10x10 mode.
-                           roiSize = (int)Math.Sqrt(totalSize);
+                           rows = (int)Math.Sqrt(totalSize);
 
                            // Custom grids are drawn from the ROI rectangles, so the axis keeps a
                            // fixed spacing of 8 instead of 16 / rows.
@@ -726,7 +725,7 @@ namespace SciChartUtilities
                     }
                     else
                     {
-                        generateRoiGrid((int)roiSize, cXZPlotOffset * 2);
+                        generateRoiGrid((int)rows, cXZPlotOffset * 2);
                     }
 
                     if (totalSize > 0)
@@ -750,8 +749,8 @@ namespace SciChartUtilities
                             m_roiAnnotationData[0].RoiId = 0;
                             // Ids of the four corner zones for r rows are 0, r*(r-1), r-1 and
                             // r*r-1. For r = 3 these are 0, 6, 2 and 8.
-                            m_roiAnnotationData[1].RoiId = (int)roiSize * ((int)roiSize - 1);
-                            m_roiAnnotationData[2].RoiId = (int)roiSize - 1;
+                            m_roiAnnotationData[1].RoiId = (int)rows * ((int)rows - 1);
+                            m_roiAnnotationData[2].RoiId = (int)rows - 1;
                             m_roiAnnotationData[3].RoiId = totalSize - 1;
 
 
@@ -768,7 +767,7 @@ namespace SciChartUtilities
                             for (int i = 0; i < totalSize; i++)
                             {
                                 calculateXZVals(m_rangeSettings.RoiList[i], out xPos, out zPos);
-                                m_roiAnnotationData.Add(new RoiAnnotation() { X_Coord = xPos - 8, Y_Coord = 0, Z_Coord = zPos - 8, RoiId = i });
+                                m_roiAnnotationData.Add(new RoiAnnotation() { X_Coord = xPos - cXZPlotOffset, Y_Coord = 0, Z_Coord = zPos - cXZPlotOffset, RoiId = i });
                             }
 
                             fontSize = 8;
@@ -803,7 +802,7 @@ namespace SciChartUtilities
         {
             bool updateYAxis = false;
 
-            double max = ((Setting<int>)m_generalSettings.Range3dDisplayMax).getVal();
+            double max = m_generalSettings.Range3dDisplayMax.getVal();
             // The axis is reassigned only when the configured maximum changes, so the per-frame
             // calls leave it alone.
             if ((SciChart.YAxis).VisibleRange.Max.CompareTo(max) != 0)
@@ -865,7 +864,7 @@ namespace SciChartUtilities
         {
             // Cell width is area / rows, for example 16 / 3 = 5.33. Colours are picked by cell
             // index i * rows + j.
-            float roiSize = (float)area / rows;
+            float roiSize = area / rows;
             float left = 0, right = 0, top = 0, bottom = 0;
      
             int i, j;
