@@ -1170,8 +1170,7 @@ namespace API
                 return m_refSpadEnables;
             else
             {
-                var retArray = getFullRefSpadArray();
-                return retArray;
+                return getFullRefSpadArray();
             }
         }
         //*************************************
@@ -1238,7 +1237,7 @@ namespace API
                     // This byte would overshoot the target, so only enough of its set bits are
                     // kept to reach the count exactly, and scanning stops.
                     tempShortArray[byteInd] = ParseRemainingActiveSpads(refSpadByte, 
-                                                                 (int)m_refSpadEnableCount - 
+                                                                 m_refSpadEnableCount - 
                                                                  totalEnableCount);
                     break;
                 }
@@ -1330,16 +1329,16 @@ namespace API
             if (m_refSpadLocation == 1)
             {
                 var tempArray = ShiftRefBytes();
-                Array.Copy(tempArray, 0, fullRefSpadByteArray, 18, 6);
+                Array.Copy(tempArray, 0, fullRefSpadByteArray, 18, cRefSpadEnables);
             }
             else if(m_refSpadLocation == 2)
             {
-                Array.Copy(m_refSpadEnables, 0, fullRefSpadByteArray, 24, 6);
+                Array.Copy(m_refSpadEnables, 0, fullRefSpadByteArray, 24, cRefSpadEnables);
             }
             else if (m_refSpadLocation == 3)
             {
                 var tempArray = ShiftRefBytes();
-                Array.Copy(tempArray, 0, fullRefSpadByteArray, 2, 6);
+                Array.Copy(tempArray, 0, fullRefSpadByteArray, 2, cRefSpadEnables);
             }
 
             return fullRefSpadByteArray;

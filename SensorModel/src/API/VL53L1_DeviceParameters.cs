@@ -157,7 +157,7 @@ namespace API
         /// Starts at 30 ms, matching the default computed for LiteRanging, and is not tied to the
         /// initial Proximity mode.
         /// </summary>
-        private int m_timingBudget_ms = 30;
+        private int m_timingBudget_ms = cTimingBudgetDfltLong_ms;
         private int m_timingBudgetDflt_ms = cTimingBudgetDfltLong_ms;
         private float m_refSpadTargetRate;
         private int m_refSpadCenter;
@@ -1084,7 +1084,7 @@ namespace API
         }
         public float signalRateXTalkCompDflt()
         {
-            return 0.0f;
+            return cSignalRateXTalkCompDfltVal;
         }
         public float getSignalRateXTalkComp()
         {

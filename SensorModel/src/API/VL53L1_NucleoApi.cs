@@ -72,7 +72,7 @@ namespace API
             : base()
         {
             m_stopWatch = new Stopwatch();
-            m_cycleTimes = new DataFilter(5, false);
+            m_cycleTimes = new DataFilter(cFreqFilterSamples, false);
 
             m_debugLog = DebugLog.GetDebugLog("");
             m_debugLog.writeLine(Utility.methodName());
@@ -503,7 +503,7 @@ namespace API
 
                         // The frequency uses the mean of the recent cycle times in the filter. For
                         // example, a mean of 50 ms gives 1000 / 50 = 20 Hz.
-                        freq_hz = 1000.0f / m_cycleTimes.mean();
+                        freq_hz = cMsPerSec / m_cycleTimes.mean();
                     }
                 }
 

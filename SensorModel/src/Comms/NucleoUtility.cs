@@ -53,9 +53,9 @@ namespace Comms
             /// Fixed-size inline buffers; Unicode CharSet makes each character two bytes, and the
             /// lengths must match the native struct layout.
             /// </summary>
-            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = (int)cMaxPath)] 
+            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = cMaxPath)] 
             public string DevPath;
-            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = (int)cSerialStrLen)] 
+            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = cSerialStrLen)] 
             public string EnumUniqueId; 
             /// <summary>
             /// Explicit sizes here fix the field widths the native side expects: 4, 1, 1, 1, 2 and

@@ -97,9 +97,9 @@ namespace SensorModel
         TwoKeyDictionary<RangingMode, VL53L1Device, CalibrationData> m_singleZoneCalData;
         TwoKeyDictionary<RoiMode, VL53L1Device, CalibrationData> m_mzCalData;
         // ctor
-        public AutoCalibration(SensorApi vl53l0Api, SensorId sensorId, RangeSettings rangeSettings)
+        public AutoCalibration(SensorApi vl53l1Api, SensorId sensorId, RangeSettings rangeSettings)
         {
-            m_api = vl53l0Api;
+            m_api = vl53l1Api;
             m_stopWatch = new Stopwatch();
             m_rangeSettings = rangeSettings;
             m_offsetCalDistSetting = m_rangeSettings.OffsetCalHeight;
@@ -316,7 +316,7 @@ namespace SensorModel
 
                     // Ref SPAD calibration counts as successful on Ok and on the three warning
                     // codes (-28, -29, -30). Any other non-zero status marks it Failed.
-                    if (m_calData.RefSpadsCalStatus == 0 // Ok
+                    if (m_calData.RefSpadsCalStatus == (int)CalStatusVal.Ok
                         || m_calData.RefSpadsCalStatus == (int)CalStatusVal.WarningNotEnoughSpads 
                         || m_calData.RefSpadsCalStatus == (int)CalStatusVal.WarningRateTooHigh 
                         || m_calData.RefSpadsCalStatus == (int)CalStatusVal.WarningRateTooLow)
@@ -1036,8 +1036,8 @@ namespace SensorModel
         {
             try
             {
-                bool Status = false;
-                m_api.setTuningParameter(tuningID, tuningValue, out Status, true);
+                bool tuningApplied = false;
+                m_api.setTuningParameter(tuningID, tuningValue, out tuningApplied, true);
             }
             catch (Exception e)
             {

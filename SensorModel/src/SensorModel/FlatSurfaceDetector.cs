@@ -149,7 +149,7 @@ namespace SensorModel
         /// </summary>
         private FlatSurfaceDetector()
         {
-            for (int i = 0; i < 9; i++)
+            for (int i = 0; i < cNinePointMeasCount; i++)
             {
                 m_roiCentres.Add(new Point());
                 m_roiMeasurements.Add(new Point3());
@@ -282,7 +282,7 @@ namespace SensorModel
                 {
                     // Five-point modes act only when exactly five ROIs and five ranges are given;
                     // otherwise nothing is updated.
-                    if (roiList.Count == 5 && rangeData.Count == 5)
+                    if (roiList.Count == cFivePointMeasCount && rangeData.Count == cFivePointMeasCount)
                     {
                         calcDataPoints(roiList.Count, rangeData, roiList, ref m_roiCentres, ref m_roiMeasurements);
 
@@ -322,7 +322,7 @@ namespace SensorModel
                 }
                 else if (mode == Mode.FivePtDetectX)
                 {
-                    if (roiList.Count == 5 && rangeData.Count == 5)
+                    if (roiList.Count == cFivePointMeasCount && rangeData.Count == cFivePointMeasCount)
                     {
                         calcDataPoints(roiList.Count, rangeData, roiList, ref m_roiCentres, ref m_roiMeasurements);
 

@@ -188,12 +188,12 @@ namespace SensorModel
 
 							// Clamping into [min, max] keeps the percentage between 0 and 100.
 							// Equal min and max give 0% rather than dividing by zero.
-							rangeMeasurement_mm = Utility.greaterOf((float)lowRange_mm, rangeMeasurement_mm);
-							rangeMeasurement_mm = Utility.lesserOf((float)highRange_mm, rangeMeasurement_mm);
+							rangeMeasurement_mm = Utility.greaterOf(lowRange_mm, rangeMeasurement_mm);
+							rangeMeasurement_mm = Utility.lesserOf(highRange_mm, rangeMeasurement_mm);
 
 							// Example: a 750 mm reading with limits 500..1000 gives
 							// (750-500)*100/500 = 50%.
-							selectedRange_percent = (highRange_mm != lowRange_mm) ? ((float)rangeMeasurement_mm - lowRange_mm) * 100 / ((float)highRange_mm - lowRange_mm) : 0;
+							selectedRange_percent = (highRange_mm != lowRange_mm) ? (rangeMeasurement_mm - lowRange_mm) * 100 / (highRange_mm - lowRange_mm) : 0;
 
 							if (m_heatmapSettings.GrayScale.getVal())
 							{
@@ -437,7 +437,7 @@ namespace SensorModel
 
 					// For an even count this takes the upper of the two middle values, e.g. index
 					// 2 of four.
-					m_median_mm = data[(int)(data.Length / 2)] * cMmPerCm;
+					m_median_mm = data[data.Length / 2] * cMmPerCm;
 
 					m_medianDataFilter.add(m_median_mm);
 				}
@@ -522,8 +522,8 @@ namespace SensorModel
 
 			int maxBrightness = m_heatmapSettings.MaxDisplayBrightness.getVal();
 			int minBrightness = m_heatmapSettings.MinDisplayBrightness.getVal();
-			float maxRange_cm = m_heatmapSettings.MaxBrightnessAdjustRangeMm.getVal() / (float)cMmPerCm;
-			float minRange_cm = m_heatmapSettings.MinBrightnessAdjustRangeMm.getVal() / (float)cMmPerCm;
+			float maxRange_cm = m_heatmapSettings.MaxBrightnessAdjustRangeMm.getVal() / cMmPerCm;
+			float minRange_cm = m_heatmapSettings.MinBrightnessAdjustRangeMm.getVal() / cMmPerCm;
 
 			if (rangeMeasurement_cm <= minRange_cm)
 			{

@@ -32,37 +32,37 @@ namespace SensorModel
 
             // The arguments are upper limit, lower limit and default, then setter and getter. Here
             // the lower bound is 50 and the upper bound is cRangeUpperMax.
-            m_rangeDisplayUpper = new NumericSetting<int>(cRangeUpperMax, 50, cRangeUpperDflt, setRangeDisplayUpper, getRangeDisplayUpper,
+            m_rangeDisplayUpper = new NumericSetting<int>(cRangeUpperMax, cRangeUpperMin, cRangeUpperDflt, setRangeDisplayUpper, getRangeDisplayUpper,
                                                Setting<int>.Mode.FORCE_DFLT_SETTING);
 
             // The range is 0 to 10 and the default is 0.
-            m_rangeDisplayLower = new NumericSetting<int>(10, 0, 0, setRangeDisplayLower, getRangeDisplayLower,
+            m_rangeDisplayLower = new NumericSetting<int>(cRangeLowerMax, cRangeLowerMin, cRangeLowerDflt, setRangeDisplayLower, getRangeDisplayLower,
                                                Setting<int>.Mode.FORCE_DFLT_SETTING);
 
             // The range is 20 to 1000 samples, and the default is 50.
-            m_displaySamples = new NumericSetting<int>(1000, 20, 50, setDisplaySamples, getDisplaySamples,
+            m_displaySamples = new NumericSetting<int>(cDisplaySamplesMax, cDisplaySamplesMin, cDisplaySamplesDflt, setDisplaySamples, getDisplaySamples,
                                                Setting<int>.Mode.FORCE_DFLT_SETTING);
 
             // The range is 1 to 100 samples, and the default is 5. The minimum of 1 keeps the
             // sample count nonzero.
-            m_smoothSamples = new NumericSetting<int>(100, 1, 5, setSmoothSamples, getSmoothSamples,
+            m_smoothSamples = new NumericSetting<int>(cSmoothSamplesMax, cSmoothSamplesMin, cSmoothSamplesDflt, setSmoothSamples, getSmoothSamples,
                                                Setting<int>.Mode.FORCE_DFLT_SETTING);
 
             // The range is 5 to 200 and the default is 20. Applying a value resizes the range data
             // filter through setStatsFilterSize.
-            m_statsFilterSize = new NumericSetting<int>(200, 5, 20, setStatsFilterSize, getStatsFilterSize,
+            m_statsFilterSize = new NumericSetting<int>(cStatsFilterSizeMax, cStatsFilterSizeMin, cStatsFilterSizeDflt, setStatsFilterSize, getStatsFilterSize,
                                                Setting<int>.Mode.FORCE_DFLT_SETTING);
 
             // The range is 0 to 1000 and the default is 0.
-            m_dataLogSamples = new NumericSetting<int>(1000, 0, 0, setDataLogSamples, getDataLogSamples,
+            m_dataLogSamples = new NumericSetting<int>(cDataLogSamplesMax, cDataLogSamplesMin, cDataLogSamplesDflt, setDataLogSamples, getDataLogSamples,
                                                Setting<int>.Mode.FORCE_DFLT_SETTING);
 
             // The range is 20 to 100 and the default is 80.
-            m_signalRateDisplayUpper = new NumericSetting<int>(100, 20, 80, setSignalRateDisplayUpper, getSignalRateDisplayUpper,
+            m_signalRateDisplayUpper = new NumericSetting<int>(cSignalRateUpperMax, cSignalRateUpperMin, cSignalRateUpperDflt, setSignalRateDisplayUpper, getSignalRateDisplayUpper,
                                                Setting<int>.Mode.FORCE_DFLT_SETTING);
 
             // The range is only 0 to 1, and the default is 0.
-            m_signalRateDisplayLower = new NumericSetting<int>(1, 0, 0, setSignalRateDisplayLower, getSignalRateDisplayLower,
+            m_signalRateDisplayLower = new NumericSetting<int>(cSignalRateLowerMax, cSignalRateLowerMin, cSignalRateLowerDflt, setSignalRateDisplayLower, getSignalRateDisplayLower,
                                                Setting<int>.Mode.FORCE_DFLT_SETTING);
 
             m_sysData = new SystemData();

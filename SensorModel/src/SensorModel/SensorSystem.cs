@@ -547,8 +547,7 @@ namespace SensorModel {
         /// points at.
         /// </summary>
         private RangeSettings currentRangeSettings() {
-                RangeSettings actRng = m_rangeSensor1_0.rangeSettings();
-            return actRng;
+            return m_rangeSensor1_0.rangeSettings();
         }
 
         public RangeSensor RangeSensor {

@@ -17,11 +17,6 @@ namespace SensorModel
     public class RangeSensor1_0 : RangeSensor
     {
         /// <summary>
-        /// cast between mm to cm
-        /// </summary>
-        private const int cMPerCm = 10;
-
-        /// <summary>
         /// settings specific to these devices
         /// </summary>
         protected RangeSettings_1_0 m_rangeSettings;
@@ -83,9 +78,9 @@ namespace SensorModel
                 // The range filter keeps 100 samples, enough for mean and standard deviation over
                 // a long window. The display filter starts at 20 and readRange grows it to
                 // RangeFilterSamples.
-                m_rangeDataFilter.Add(new DataFilter(100, false));
-                m_displayRangeDataFilter.Add(new DataFilter(20, false));
-                m_signalRateDataFilter.Add(new DataFilter(20, false));
+                m_rangeDataFilter.Add(new DataFilter(cDataFilterSize, false));
+                m_displayRangeDataFilter.Add(new DataFilter(cDisplayRangeDataFilterSize, false));
+                m_signalRateDataFilter.Add(new DataFilter(cSignalRateDataFilterSize, false));
             }
         }
 
@@ -265,7 +260,7 @@ namespace SensorModel
                     if (rangeData[obj].status == (uint)VL53L1_Error.NONE)
                     {
                         // detect current frame soft surface and filtered range and write result for this frame to data log
-                        rangeData[obj].softSurface = m_softSurfaceDetector.isSoftSurface(rangeData[obj].trueRange_cm * cMPerCm, rangeData[obj].signalRate_Mcps, rangeData[obj].ambientRate_Mcps, rangeData[obj].effectiveRtnSpads);
+                        rangeData[obj].softSurface = m_softSurfaceDetector.isSoftSurface(rangeData[obj].trueRange_cm * cMmPerCm, rangeData[obj].signalRate_Mcps, rangeData[obj].ambientRate_Mcps, rangeData[obj].effectiveRtnSpads);
                         if (m_rangeSettings.ModeSoftSurfaceCalc.getVal() == VL53L1_DeviceParameters.ModeSoftSurfaceCalc.Reflectance)
                         {
                             // update reflectance display but under any conditions it doesn't affect soft surface true/false

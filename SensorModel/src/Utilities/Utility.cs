@@ -629,7 +629,7 @@ namespace Utilities
         public static float decodeFixPoint16_8(UInt16 wholePart, byte fraction)
         {
             // Each fraction step is 1/256. wholePart 3 with fraction 64 gives 3.25.
-            return ((float)((float)wholePart + ((float)fraction / 256.0f)));
+            return ((float)wholePart + ((float)fraction / 256.0f));
         }
 
         /// <summary>
