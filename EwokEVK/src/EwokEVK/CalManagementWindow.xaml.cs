@@ -127,11 +127,11 @@ namespace EwokEVK
             {
                 bool ret = false;
                 string caption = "All Selected files will be deleted.\nClick DELETE to proceed?";
-                MsgBox caltargetmsg = new MsgBox("Calibration Data Delete.", "Delete", caption, "Cancel");
-                caltargetmsg.ShowDialog();
+                MsgBox deleteConfirmMsg = new MsgBox("Calibration Data Delete.", "Delete", caption, "Cancel");
+                deleteConfirmMsg.ShowDialog();
                 // A dialog closed without a result makes Value throw; the catch below then reports
                 // it as an error.
-                ret = caltargetmsg.DialogResult.Value;
+                ret = deleteConfirmMsg.DialogResult.Value;
 
                 // Files are deleted only on an explicit confirm; afterwards the table is
                 // renotified and checkboxes rebuilt so rows match the remaining files.

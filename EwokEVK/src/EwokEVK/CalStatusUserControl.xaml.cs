@@ -31,37 +31,37 @@ namespace EwokEVK
         /// Defaults to false, matching the initial value of m_sigmaDelta.
         /// </summary>
         public static readonly DependencyProperty SigmaDeltaProperty =
-           DependencyProperty.Register("SigmaDelta", typeof(bool), typeof(CalStatusUserControl), new PropertyMetadata((bool)(false)));
+           DependencyProperty.Register("SigmaDelta", typeof(bool), typeof(CalStatusUserControl), new PropertyMetadata(false));
 
         /// <summary>
         /// Text properties default to an empty string, so unset labels and tooltips render as blank
         /// rather than null.
         /// </summary>
         public static readonly DependencyProperty TitleProperty =
-       DependencyProperty.Register("Title", typeof(String), typeof(CalStatusUserControl), new PropertyMetadata((String)(""))
+       DependencyProperty.Register("Title", typeof(String), typeof(CalStatusUserControl), new PropertyMetadata("")
        );
 
         public static readonly DependencyProperty RefSpadLabelProperty =
-       DependencyProperty.Register("RefSpadLabel", typeof(String), typeof(CalStatusUserControl), new PropertyMetadata((String)(""))
+       DependencyProperty.Register("RefSpadLabel", typeof(String), typeof(CalStatusUserControl), new PropertyMetadata("")
        );
 
         public static readonly DependencyProperty RefSpadStatusTooltipProperty =
-       DependencyProperty.Register("RefSpadStatusTooltip", typeof(String), typeof(CalStatusUserControl), new PropertyMetadata((String)(""))
+       DependencyProperty.Register("RefSpadStatusTooltip", typeof(String), typeof(CalStatusUserControl), new PropertyMetadata("")
        );
 
         public static readonly DependencyProperty XTalkLabelProperty =
-DependencyProperty.Register("XTalkLabel", typeof(String), typeof(CalStatusUserControl), new PropertyMetadata((String)(""))
+DependencyProperty.Register("XTalkLabel", typeof(String), typeof(CalStatusUserControl), new PropertyMetadata("")
 );
 
         public static readonly DependencyProperty XTalkStatusTooltipProperty =
-DependencyProperty.Register("XTalkStatusTooltip", typeof(String), typeof(CalStatusUserControl), new PropertyMetadata((String)(""))
+DependencyProperty.Register("XTalkStatusTooltip", typeof(String), typeof(CalStatusUserControl), new PropertyMetadata("")
 );
 
         public static readonly DependencyProperty OffsetLabelProperty =
-DependencyProperty.Register("OffsetLabel", typeof(String), typeof(CalStatusUserControl), new PropertyMetadata((String)(""))
+DependencyProperty.Register("OffsetLabel", typeof(String), typeof(CalStatusUserControl), new PropertyMetadata("")
 );
         public static readonly DependencyProperty OffsetStatusTooltipProperty =
-DependencyProperty.Register("OffsetStatusTooltip", typeof(String), typeof(CalStatusUserControl), new PropertyMetadata((String)(""))
+DependencyProperty.Register("OffsetStatusTooltip", typeof(String), typeof(CalStatusUserControl), new PropertyMetadata("")
 );
 
         /// <summary>

@@ -604,7 +604,7 @@ namespace EwokEVK
                 {
                     if (MultiZoneRanging)
                     {
-                        bool preVL53l7OffsetCal = false;
+                        bool roiModeMatched = false;
                         m_sensorSystem.AutoCal.load(m_calDataFileHelper.value(), m_sensorSystem.sensorId().PartIdStr);
                         RoiMode currentRoiMode = m_rangeSettings.RoiMode.getVal();
                         // For each ROI mode whose zone count equals the loaded data's RoiCount,
@@ -615,7 +615,7 @@ namespace EwokEVK
                             // Set GUI RoiMode to same as that loaded from cal data file
                             if (m_sensorSystem.AutoCal.Data.RoiCount == m_rangeSettings.roisPerMode(roiMode))
                             {
-                                preVL53l7OffsetCal = true;
+                                roiModeMatched = true;
                                 // The custom ROI list is picked only when no preset mode has the
                                 // same zone count, so a count shared with a preset resolves to
                                 // that preset.
@@ -641,7 +641,7 @@ namespace EwokEVK
                         }
                         // No ROI mode matched the loaded zone count; the data stays loaded but the
                         // user is warned.
-                        if (!preVL53l7OffsetCal)
+                        if (!roiModeMatched)
                         {
                             Utility.commonErrorMsgBox(SensorId.DeviceName + " Failure", String.Format("Roi Count:{0} is not a valid Multi-Scanning .", m_sensorSystem.AutoCal.Data.RoiCount));
                         }

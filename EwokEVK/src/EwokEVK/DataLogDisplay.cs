@@ -327,9 +327,8 @@ namespace EwokEVK
                     // new data entry - determine min & max for scaling
                     float min = float.MaxValue;
                     float max = float.MinValue;
-                    foreach (var item in data.Values)
+                    foreach (CsvFile.DataSample dataItem in data.Values)
                     {
-                        CsvFile.DataSample dataItem = (CsvFile.DataSample)item;
                         float val = (float)dataItem.Value;
                         if (val < min)
                             min = val;
@@ -388,9 +387,9 @@ namespace EwokEVK
                 if (m_dualAxis && (m_displayCount == 2))
                 {
                     DataPlotEntry d = m_selections[1].Value;
-                    CsvFile.DataEntry title = m_csvFile.getDataByKey(d.CheckBoxName);
-                    removeFromSecondaryGraph(title.Title);
-                    addToPrimaryGraph(title, d.Index);
+                    CsvFile.DataEntry entry = m_csvFile.getDataByKey(d.CheckBoxName);
+                    removeFromSecondaryGraph(entry.Title);
+                    addToPrimaryGraph(entry, d.Index);
                 }
             }
             catch (Exception e)
@@ -406,9 +405,9 @@ namespace EwokEVK
                 // This is called after RemoveSelection, so index 0 is the first column still
                 // shown.
                 DataPlotEntry d = m_selections[0].Value;
-                CsvFile.DataEntry title = m_csvFile.getDataByKey(d.CheckBoxName);
-                removeFromPrimaryGraph(title.Title);
-                addToSecondaryGraph(title);
+                CsvFile.DataEntry entry = m_csvFile.getDataByKey(d.CheckBoxName);
+                removeFromPrimaryGraph(entry.Title);
+                addToSecondaryGraph(entry);
              }
             catch (Exception e)
             {

@@ -473,11 +473,9 @@ namespace EwokEVK
 
         RangeStemUserControl_SciChart getStemCtrl(int row, int column)
         {
-            RangeStemUserControl_SciChart stem;
             // This assumes every child of arraydisplay is a stem chart and that one sits at the
             // given cell. First throws if none matches.
-            stem = arraydisplay.Children.Cast<RangeStemUserControl_SciChart>().First(e => Grid.GetRow(e) == row && Grid.GetColumn(e) == column);
-            return stem;
+            return arraydisplay.Children.Cast<RangeStemUserControl_SciChart>().First(e => Grid.GetRow(e) == row && Grid.GetColumn(e) == column);
         }
 
         private void refreshConfigData(object sender, RoutedEventArgs e)

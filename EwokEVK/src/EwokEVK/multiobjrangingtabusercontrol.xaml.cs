@@ -474,7 +474,7 @@ namespace EwokEVK
 
         }
         /// <summary>
-        /// Start data ci_measurement.
+        /// Start data measurement.
         /// </summary>
         public void start()
         {
@@ -488,7 +488,7 @@ namespace EwokEVK
             ctrlpanel.resume();
         }
         /// <summary>
-        /// Stop data ci_measurement.
+        /// Stop data measurement.
         /// </summary>
         public void stop()
         {

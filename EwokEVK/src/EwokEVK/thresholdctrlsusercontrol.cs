@@ -346,7 +346,7 @@ namespace EwokEVK
 
         /// <summary>
         /// This is the master gate for all limits. It requires the device to be online, the ranging
-        /// mode to be Autonomous or AutonomousLite, and a detection mode other than NoFilter.
+        /// mode to be Autonomous or LowPowerAutonomous, and a detection mode other than NoFilter.
         /// </summary>
         public bool ThresholdsEnabled
         {
@@ -477,13 +477,13 @@ namespace EwokEVK
         { 
             get
             {
-                System.Windows.Thickness Width;
+                System.Windows.Thickness thickness;
 
                 // The border is 1 unit thick on each side while thresholds are enabled and 0
                 // otherwise, so the grouping frame disappears when no limit applies.
                 if (ThresholdsEnabled)
                 {
-                    Width = new System.Windows.Thickness()
+                    thickness = new System.Windows.Thickness()
                     {
                         Bottom = 1.0,
                         Top = 1.0,
@@ -493,7 +493,7 @@ namespace EwokEVK
                 }
                 else
                 {
-                   Width = new System.Windows.Thickness()
+                   thickness = new System.Windows.Thickness()
                     {
                         Bottom = 0.0,
                         Top = 0.0,
@@ -501,7 +501,7 @@ namespace EwokEVK
                         Right = 0.0
                     };
                 }
-                return Width;
+                return thickness;
             }
             set{}
         }
