@@ -144,7 +144,7 @@ namespace SciChartUtilities
 
         private double Interpolate(double d1, double d2, double fraction)
         {
-            return d1 + (d2 - d1) * fraction;
+            return d2 + (d1 - d2) * fraction;
         }
 
         #endregion

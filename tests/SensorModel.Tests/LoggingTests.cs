@@ -56,6 +56,20 @@ namespace SensorModel.Tests
             });
         }
 
+        public class ExampleRow { public class Part { public int x; } public string name = "left"; public int[] counts = { 1, 2 }; public decimal gain = 1.5m; public Part part; public int last = 7; }
+
+        [Fact]
+        public void EachFieldOfALoggedRowKeepsItsOwnNamedColumn()
+        {
+            var log = new DataLog();
+            log.open(TempDir, "example.csv");
+            log.addHeading(new ExampleRow());   // a string, an array before another field, a decimal, a null part
+            log.addData(new ExampleRow());
+            log.close();
+
+            Assert.Equal(new[] { "name,counts0,counts1,gain,,last", "left,1,2,1.5,,7" }, File.ReadAllLines(Path.Combine(TempDir, "example.csv")));
+        }
+
         [Fact]
         public void TheI2cLogTracesTheSensorCallsWhileEnabled()
         {

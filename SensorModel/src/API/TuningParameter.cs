@@ -36,13 +36,10 @@ namespace API
             set { m_paramKey = value; }
         }
 
-        /// <summary>
-        /// The setter writes m_paramKey, not m_paramValue, so assigning Value changes ParamKey.
-        /// </summary>
         public int Value
         {
             get { return m_paramValue; }
-            set { m_paramKey = value; }//NB: sets the key.
+            set { m_paramValue = value; }
         }
 
 

@@ -103,6 +103,7 @@ namespace Comms
             }
             catch (Exception)
             {
+                throw;
             }
         }
 

@@ -132,6 +132,11 @@ namespace Utilities
         //
         public void addHeading<T>( T data, bool start = true, bool newLine = true, string preTag = "", string postTag = "" )
         {
+            if( data == null )
+            {
+                return;
+            }
+
             lock( m_locker )
             {
                 if( isOpen() )
@@ -168,7 +173,7 @@ namespace Utilities
                                     // Check for a class or struct
                                     //
                                     Type objType = obj.GetType();
-                                    if( objType.IsClass || (objType.IsValueType && !(objType.IsEnum || objType.IsPrimitive)) )
+                                    if( Type.GetTypeCode( objType ) == TypeCode.Object )
                                     {
                                         Type thisType = GetType();
                                         // Calls back through reflection so nested structs and
@@ -192,11 +197,11 @@ namespace Utilities
                                     }
                                     else
                                     {
-                                        // Writes the element value followed by its index as the
+                                        // Writes the field name and the element index as the
                                         // column name for primitive arrays.
-                                        m_outputFile.Write( "{0}{1}", preTag + obj.ToString() + postTag, arrayIndex );
+                                        m_outputFile.Write( "{0}{1}", preTag + info.Name + postTag, arrayIndex );
                                     }
-                                    if( (arrayIndex < arrayCount) || !newLine )
+                                    if( (arrayIndex < arrayCount) || (info != lastInfo) || !newLine )
                                     {
                                         m_outputFile.Write( "," );
                                         arrayIndex++;
@@ -213,9 +218,7 @@ namespace Utilities
                             {
                                 m_outputFile.Write( "," );
                             }
-                            // Writes the whole object's ToString as the heading for a string
-                            // field, not the field name.
-                            m_outputFile.Write( preTag + data + postTag );
+                            m_outputFile.Write( preTag + info.Name + postTag );
                             if( (info != lastInfo) || !newLine )
                             {
                                 m_outputFile.Write( "," );
@@ -224,7 +227,7 @@ namespace Utilities
                         //
                         // Check for a class or struct
                         //
-                        else if( info.FieldType.IsClass || (info.FieldType.IsValueType && !(info.FieldType.IsEnum || info.FieldType.IsPrimitive)) )
+                        else if( Type.GetTypeCode( info.FieldType ) == TypeCode.Object )
                         {
                             Type thisType = GetType();
                             System.Reflection.MethodInfo method = thisType.GetMethod( "addHeading" );
@@ -315,7 +318,7 @@ namespace Utilities
                                     // Check for a class or struct
                                     //
                                     Type objType = obj.GetType();
-                                    if( objType.IsClass || (objType.IsValueType && !(objType.IsEnum || objType.IsPrimitive)) )
+                                    if( Type.GetTypeCode( objType ) == TypeCode.Object )
                                     {
                                         Type thisType = GetType();
                                         System.Reflection.MethodInfo method = thisType.GetMethod( "addData" );
@@ -334,7 +337,7 @@ namespace Utilities
                                     {
                                         m_outputFile.Write( formatData( obj, usCulture ), usCulture );
                                     }
-                                    if( (arrayIndex < arrayCount) || !newLine )
+                                    if( (arrayIndex < arrayCount) || (info != lastInfo) || !newLine )
                                     {
                                         m_outputFile.Write( "," );
                                         arrayIndex++;
@@ -351,8 +354,7 @@ namespace Utilities
                             {
                                 m_outputFile.Write( "," );
                             }
-                            // Writes the containing object, not the string field's value.
-                            m_outputFile.Write( data );
+                            m_outputFile.Write( info.GetValue( data ) );
                             if( (info != lastInfo) || !newLine )
                             {
                                 m_outputFile.Write( "," );
@@ -361,7 +363,7 @@ namespace Utilities
                         //
                         // Check for a class or struct
                         //
-                        else if( info.FieldType.IsClass || (info.FieldType.IsValueType && !(info.FieldType.IsEnum || info.FieldType.IsPrimitive)) )
+                        else if( Type.GetTypeCode( info.FieldType ) == TypeCode.Object )
                         {
                             Type thisType = GetType();
                             System.Reflection.MethodInfo method = thisType.GetMethod( "addData" );
